@@ -1,0 +1,8 @@
+using Framework;
+
+/// <summary>
+/// Pet currently uses Thing's behavior unchanged.
+/// </summary>
+public class Pet : Thing
+{
+}

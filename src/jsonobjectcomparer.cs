@@ -1,0 +1,31 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using Framework;
+
+/// <summary>
+/// Treats JSON objects as equal when their "id" fields match as integers, so they can be used in
+/// sets or with Distinct.
+/// </summary>
+public class JsonObjectComparer : IEqualityComparer<JsonObject> 
+{
+    #region IEqualityComparer Members
+    
+    public bool Equals(JsonObject x, JsonObject y)
+    {
+        // A null x equals only a null y.
+        if(x==null)
+            return y==null;
+        return x["id"].AsInt() == y["id"].AsInt();
+    }
+    
+    public int GetHashCode(JsonObject obj)
+    {
+        if(obj == null)
+            return 0;
+		// The hash uses the same "id" as Equals so the two stay consistent.
+		return obj["id"].AsInt().GetHashCode();
+    }
+    
+    #endregion
+}
