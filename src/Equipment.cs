@@ -29,7 +29,7 @@ public class Equipment : Thing
 			}
 			IsOn = on;
 			Common.EmitEvent("equip", this);
-			role.AddPower();
+			role.AddPower(0);
 		}
 	}
 

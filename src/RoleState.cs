@@ -98,7 +98,7 @@ public class RoleState : Thing
                     // reversed on expiry.
                     param1 = v.AsString();
                     param2 = pn;
-                    var msg = 3021.F(Name(Data), Name(role.Data), Role.GetPropName(pn), v < 0 ? v.ToString() : "+" + v);
+                    var msg = 3021.F(Name, role.Name, Role.GetPropName(pn), v < 0 ? v.ToString() : "+" + v);
                     if (Data["param5"].AsInt() == 0)
                         EventLog.Good(msg, 2083.S());
                     else
@@ -118,7 +118,7 @@ public class RoleState : Thing
                 case 0: // 毒
                     // Poison reaching its end sets health to zero.
                     role.Health -= role.Health;
-                    EventLog.Bad(2085.F(Name(Data), round), 2083.S());
+                    EventLog.Bad(2085.F(Name, round), 2083.S());
                     break;
                 case 2: // 改变属性
                     {
@@ -127,7 +127,7 @@ public class RoleState : Thing
                         int v = -param1.AsInt();
                         var pn = param2;
                         role.AddProp(pn, v, false);
-                        var msg = 3022.F(Name(Data), Name(role.Data), Role.GetPropName(pn), v < 0 ? v.ToString() : "+" + v);
+                        var msg = 3022.F(Name, role.Name, Role.GetPropName(pn), v < 0 ? v.ToString() : "+" + v);
                         if (Data["param5"].AsInt() == 0)
                             EventLog.Bad(msg, 2083.S());
                         else
@@ -175,7 +175,7 @@ public class RoleState : Thing
                 if (total == int.MaxValue)
                     total = v;
                 if (msg.Length == 0)
-                    msg = content1.F(Name(Data), Role.GetPropName(pname), v < 0 ? v.ToString() : "+" + v);
+                    msg = content1.F(Name, Role.GetPropName(pname), v < 0 ? v.ToString() : "+" + v);
                 else
                 {
                     // Drops the last character of the message so the next part can be appended in

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using Framework;
+using Framework.AlsaTia;
 using Framework.AlsaTia.Small;
 using UnityEngine;
 using UnityEngine.UI;

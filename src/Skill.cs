@@ -17,7 +17,7 @@ public class Skill : Thing
 			{
 				level = max;
 			}
-			role.AddPower();
+			role.AddPower(0);
 		}
 	}
 

@@ -55,7 +55,7 @@ public class UIDialogUserEdit : UIWindow
 
     void OnSex(int i)
     {
-        icon = RoleSystem.active.RandomIcon((Sex)i);
+        icon = RoleSystem.active.RandomIcon(i);
         head.sprite = Resources.Load<Sprite>("Texture/Icon/" + icon);
     }
 }

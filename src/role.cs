@@ -499,7 +499,7 @@ public class Role: BaseObject
 	public List<Thing> GetThingsExcept(Thing.ThingType type = Thing.ThingType.None)
 	{
 		// Treats the types as flags and takes every real type except the given one.
-		Thing.ThingType virtype = Thing.ThingType.Real - (int)type;
+		Thing.ThingType virtype = Thing.ThingType.All - (int)type;
 		return GetThings(virtype);
 	}
 	

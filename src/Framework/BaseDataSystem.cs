@@ -31,7 +31,7 @@ namespace Framework
 			}
 			if(allow){
 				if (canShowInterAd) {
-					SDKSystem.ShowAd();
+					SDKSystem.ShowAd(AdsType.Inter);
 					canShowInterAd = false;
 					// Blocks further ads until CanShowInterAd runs interAdSec seconds later, 60 by
 					// default.

@@ -34,12 +34,12 @@ namespace Framework
 
         public static void logWarning(string format, params object[] args)
         {
-            Debug.LogWarning(string.Format(format, args));
+            UnityEngine.Debug.LogWarning(string.Format(format, args));
         }
 
         public static void logError(string format, params object[] args)
         {
-            Debug.LogError(string.Format(format, args));
+            UnityEngine.Debug.LogError(string.Format(format, args));
         }
 
         public bool __Inited

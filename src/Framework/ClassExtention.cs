@@ -262,29 +262,7 @@ namespace Framework
 
         public static void DumpHierarchy(this Transform t)
         {
-            var queue = new List<string>();
-
-            // Gathers names from t up to the root, then prints them root first, joined with "/".
-            for (; t; t = t.parent)
-            {
-                queue.Add(t.name);
-            }
-
-            var str = string.Empty;
-
-            for (var i = queue.Count - 1; i >= 0; i--)
-            {
-                if (str.Length == 0)
-                {
-                    str = queue[i];
-                }
-                else
-                {
-                    str = str + "/" + queue[i];
-                }
-            }
-
-            Debug.Log(str);
+            Debug.Log(FindchildWithCondition.Instance.GetPath(t));
         }
 
         static Queue<Transform> queueTransform = new Queue<Transform>();

@@ -179,7 +179,7 @@ namespace Framework
             }
             // Each key is loaded at most once; later calls reuse the cached prefab.
             string[] url = FileUtility.AssetPathToUrl(k, prefabDir);
-            GameObject o = App.Asset.Load(url) as GameObject;
+            GameObject o = App.Asset.Load(url[0], url[1]) as GameObject;
             prefabs[k] = o;
             return o;
         }

@@ -39,7 +39,7 @@ namespace Framework
 
         public override void Close(string err = "")
         {
-            if (status != Status.None)
+            if (status != Status.Closed)
             {
                 if (s != null) { s.Close(); s = null; };                
                 status = Status.Closed;
@@ -52,7 +52,7 @@ namespace Framework
 
         public override bool Connect()
         {
-            if (status != Status.None) { return true; }
+            if (status != Status.Closed) { return true; }
             status = Status.Connecting;
             UnityEngine.Debug.Log(string.Format("connecting {0}:{1}", remoteHost, remotePort));
             

@@ -20,7 +20,7 @@ namespace Framework
 
         public override bool Connect()
         {
-            if (status == Status.None)
+            if (status == Status.Closed)
             {
                 status = Status.Connecting;
                 Dns.BeginGetHostAddresses(remoteHost, new AsyncCallback(OnDnsGetHostAddressesComplete), null);
@@ -30,7 +30,7 @@ namespace Framework
 
         public override void Close(string err = "")
         {
-            if (status != Status.None)
+            if (status != Status.Closed)
             {
                 if (networkStream != null) { networkStream.Close(); }
                 if (tcpClient != null) { tcpClient.Close(); }

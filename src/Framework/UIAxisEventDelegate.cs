@@ -1,0 +1,9 @@
+using UnityEngine.EventSystems;
+
+namespace Framework
+{
+    /// <summary>
+    /// Move callback of EventTriggerListener.
+    /// </summary>
+    public delegate void UIAxisEventDelegate(AxisEventData eventData);
+}
