@@ -101,7 +101,7 @@ namespace Framework.AlsaTia.Small {
 
 				// Stores the highest guide page finished, never a lower one.
 				int gp = Record.Get("guide", -1);
-				int i = (int)p;
+				int i = (int)((object[])p)[0];
 				if(i > gp) {
 					Record.Set("guide", i);
 				}

@@ -42,7 +42,7 @@ namespace Framework.AlsaTia.Small
 
 		public void OnBtnAsk()
 		{
-			Framework.App.UI.Show("UIGuide", null);
+			Framework.App.UI.Show("UIGuide", (GameObject)null);
 		}
 
 		public override void OnShow ()
