@@ -12,7 +12,7 @@ namespace Framework.AlsaTia.Small
 			Framework.App.UI.Hide ("UIGame");
 			if(Framework.App.UI.ShowingWindows.Count == 0)
 			{
-				Framework.App.UI.Show ("UIStart", null);
+				Framework.App.UI.Show ("UIStart", (GameObject)null);
 			}
 		}
 

@@ -62,7 +62,7 @@ namespace Framework.AlsaTia.Small
 			Framework.App.UI.Hide ("UIGame");
 			if(!Framework.App.UI.IsShowing("UILevel"))
 			{
-				Framework.App.UI.Show ("UIStart", null);
+				Framework.App.UI.Show ("UIStart", (GameObject)null);
 			}
 		}
 		

@@ -32,7 +32,7 @@ namespace Framework.AlsaTia.Small
 
 		public void OnBtnGame()
 		{
-			SDKSystem.ShowGame();
+			SDKSystem.ShowGame2();
 		}
 
 		public void OnBtnRank()
