@@ -1,0 +1,77 @@
+using Framework;
+using UnityEngine;
+using Xunit;
+
+/// <summary>G2 start screen (sound, guide) and F4 UI system (dialogs, tips, debug overlay), driven through the host API.</summary>
+public class UITests
+{
+    [Fact]
+    public void SoundToggleIsSavedAndMirroredByTheIcon()
+    {
+        Harness.Launch();
+        Assert.DoesNotContain("Sound off", Engine.Screen());
+        Engine.Click("BtnSound");
+        Assert.Contains("SoundOff: Sound off", Engine.Screen());
+        Harness.Relaunch();
+        Assert.False(App.Sound.Enabled);
+        Assert.Contains("SoundOff: Sound off", Engine.Screen());
+        Engine.Click("BtnSound");
+        Assert.True(App.Sound.Enabled);
+        Assert.DoesNotContain("Sound off", Engine.Screen());
+    }
+
+    [Fact]
+    public void GuidePagesAndItsHideMovesTheStepOn()
+    {
+        Harness.Launch();
+        Engine.Click("BtnAsk");
+        Assert.Contains("pages/content/2/title: Page 3", Engine.Screen());
+        Assert.Contains("<x> tabs/0", Engine.Screen());
+        Engine.Drag("UIGuide/pages", -100, 0);
+        Engine.Wait(1f);
+        Assert.Contains("<x> tabs/1", Engine.Screen());
+        Engine.Click("UIGuide/BtnHide");
+        Assert.DoesNotContain("UIGuide", Engine.Screen());
+        Assert.Equal(1, App.Data.GuideStep);
+        Assert.Empty(Harness.Errors);
+    }
+
+    [Fact]
+    public void TwoButtonDialogRunsTheChosenCallbackAndHides()
+    {
+        Harness.Launch();
+        var chosen = "";
+        UIDialog.ShowDialog2("Go on?", null, "No", () => chosen += "no", "Yes", () => chosen += "yes");
+        Engine.Wait(0.5f);
+        Assert.Contains("[bg/BtnNegative] No", Engine.Screen());
+        Engine.Click("bg/BtnPositive");
+        Assert.Equal("yes", chosen);
+        Assert.DoesNotContain("Go on?", Engine.Screen());
+    }
+
+    [Fact]
+    public void TipIsGoneAfterItsTween()
+    {
+        Harness.Launch();
+        Engine.Click("BtnRank");
+        Assert.Contains("text: Not available yet.", Engine.Screen());
+        Engine.Wait(3.5f);
+        Assert.DoesNotContain("Not available yet.", Engine.Screen());
+    }
+
+    [Fact]
+    public void TypedDebugCommandReachesItsListener()
+    {
+        Harness.Launch();
+        Common.SetDebug();
+        UIDebug.ShowDebug(true);
+        Debug.Log("collected line");
+        Engine.Click("BtnConsole");
+        Assert.Contains("collected line", Engine.Screen());
+        object[] got = null;
+        Common.OnEvent("debug_cmd", a => got = a);
+        Engine.Type("console/input", "give 5");
+        Engine.Click("BtnCmd");
+        Assert.Equal(new object[] { "give", "5" }, got);
+    }
+}
