@@ -49,7 +49,7 @@ namespace UnityEngine
                 return Serializable(t.GetGenericArguments()[0]);
             }
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || typeof(UnityEventBase).IsAssignableFrom(t)
-                || IsEngine(t) && t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsInterface && !t.IsGenericType && (t.IsValueType || t.GetConstructor(Type.EmptyTypes) != null);
+                || IsEngine(t) && t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false) && t != typeof(object) && !t.IsAbstract && !t.IsInterface && !t.IsGenericType && (t.IsValueType || t.GetConstructor(Type.EmptyTypes) != null);
         }
 
         internal static Object Instantiate(Object original, Transform parent)
