@@ -30,7 +30,7 @@ namespace Framework
         public virtual V New(K k)
         {
             V v = default(V);
-            if(dict.ContainsKey(k))
+            if(dict.ContainsKey(k) && dict[k].Count > 0)
             {
                 Queue<V> q = dict[k];
                 v = q.Dequeue();
