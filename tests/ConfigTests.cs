@@ -1,4 +1,3 @@
-using System.Linq;
 using Framework;
 using UnityEngine;
 using Xunit;
