@@ -34,7 +34,7 @@ public class UIDialogUserEdit : UIWindow
         App.Data.UserIcon = icon;
         Hide();
         App.Data.NextGuide();
-        App.Data.Guide(UserGuideType.Guide1);
+        App.Data.Guide2(UserGuideType.Guide1);
     }
 
     protected override void Active()

@@ -87,5 +87,7 @@ public class UIPageBag : PageBase
     void OnEnable()
     {
         gmTerminator.gm.gmst_sendMsgToAndroid("u3dToJava_msg", "150");
+        // This hides BaseScript's OnEnable, so the page activation is started here.
+        Enable(true);
     }
 }

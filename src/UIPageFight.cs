@@ -48,5 +48,7 @@ public class UIPageFight : PageBase
     void OnEnable()
     {
         gmTerminator.gm.gmst_sendMsgToAndroid("u3dToJava_msg", "151");
+        // This hides BaseScript's OnEnable, so the page activation is started here.
+        Enable(true);
     }
 }

@@ -368,7 +368,7 @@ namespace Framework.AlsaTia {
 		/// <summary>
 		/// Only raises an event; actual pausing is left to the event's listeners.
 		/// </summary>
-		void OnApplicationPause(bool paused){
+		protected virtual void OnApplicationPause(bool paused){
 			if (pauseWhenAppPaused) {
 				if (paused && started) {
 					Common.EmitEvent("game_pause");

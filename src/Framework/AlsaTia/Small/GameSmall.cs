@@ -150,7 +150,8 @@ namespace Framework.AlsaTia.Small {
 			SaveCurrent ();
 		}
 		
-		void OnApplicationPause(bool pause) {
+		protected override void OnApplicationPause(bool pause) {
+			base.OnApplicationPause (pause);
 			SaveCurrent ();
 		}
 
@@ -511,6 +512,10 @@ namespace Framework.AlsaTia.Small {
 			// ends.
 			int i = 101 + Common.RandomValue(6);
 			AudioSource source = Framework.App.Sound.PlayMusic(i);
+			// No source while music is off, and no clip while its sound file is missing.
+			if (!source || !source.clip) {
+				return;
+			}
 			float t = source.clip.length + 2;
 			CancelInvoke("PlayMusic");
 			Invoke("PlayMusic", t);

@@ -74,7 +74,7 @@ namespace Framework.AlsaTia.Small {
 		}
 
 		void DelayGuide() {
-			Framework.App.Data.Guide(0);
+			Framework.App.Data.Guide2(0);
 		}
 
 		void OnGameOver(System.Object[] p) {
