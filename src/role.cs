@@ -24,8 +24,8 @@ public class Role: BaseObject
 	/// </summary>
 	private int powerChange;
 	/// <summary>
-	/// Starts true, so the first read of Power computes the value. After that, only AddPower marks
-	/// the cache stale.
+	/// Starts true, so the first read of Power computes the value. After that, AddPower and adding
+	/// or removing a thing mark the cache stale.
 	/// </summary>
 	private bool powerDirty = true;
 	public List<RoleAppoint> appoints = new List<RoleAppoint>(); // 任命角色
@@ -274,8 +274,7 @@ public class Role: BaseObject
 	private int roundAppointValue = -1;
 	public int UpdatePower()
 	{
-		// Recomputes only after AddPower. Item power changes by other routes are not seen until
-		// then.
+		// Recomputes only after AddPower or after a thing was added or removed.
 		if (powerDirty)
 		{
 			powerDirty = false;
@@ -687,6 +686,7 @@ public class Role: BaseObject
 		if (!things.ContainsKey(t.id))
 		{
 			things[t.id] = t;
+			powerDirty = true;
 	        t.role = this;
 		}
 	}
@@ -700,6 +700,7 @@ public class Role: BaseObject
 			if ((--t.count) <= 0)
 			{
 				things.Remove(t.id);
+				powerDirty = true;
 			}
 		}
 		else
