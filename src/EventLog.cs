@@ -256,20 +256,20 @@ public class EventLog : SingletonScript<EventLog>
 
 	/// <summary>
 	/// Runs of equal lines collapse into one with a count, for example three "a" lines become
-	/// "3*a"; empty lines are dropped.
+	/// "3*a", and a further "a" makes it "4*a"; empty lines are dropped.
 	/// </summary>
 	string FoldString(string s, bool slice = false)
 	{
 		var ret = string.Empty;
 		var a = s.Split('\n');
-		var l = a[0];
-		var foldCount = 1;
+		int foldCount, n;
+		var l = Unfold(a[0], out foldCount);
 		for (int i = 1; i < a.Length; i++)
 		{
-			var r = a[i];
+			var r = Unfold(a[i], out n);
 			if (r == l)
 			{
-				foldCount++;
+				foldCount += n;
 			}
 			else
 			{
@@ -284,7 +284,7 @@ public class EventLog : SingletonScript<EventLog>
 						ret += l + "\n";
 					}
 				}
-				foldCount = 1;
+				foldCount = n;
 				l = r;
 			}
 		}
@@ -304,6 +304,16 @@ public class EventLog : SingletonScript<EventLog>
 			ret = SliceString(ret);
 		}
 		return ret;
+	}
+
+	/// <summary>
+	/// A line folded before gives back its text and its count.
+	/// </summary>
+	string Unfold(string line, out int count)
+	{
+		var m = foldedLine.Match(line);
+		count = m.Success ? int.Parse(m.Groups[1].Value) : 1;
+		return m.Success ? m.Groups[2].Value : line;
 	}
 
 	string SliceString(string s)
@@ -434,6 +444,7 @@ public class EventLog : SingletonScript<EventLog>
 	#region constant
 	const int maxLogLen = 2048;
 	const string foldStringFormat = "<b><i><color=magenta>{1}*</color></i></b>{0}";
+	static readonly System.Text.RegularExpressions.Regex foldedLine = new System.Text.RegularExpressions.Regex("^<b><i><color=magenta>(\\d+)\\*</color></i></b>(.*)$");
 	const string sliceStringFormat = "<color=magenta>...</color>\n";
 	#endregion
 }
