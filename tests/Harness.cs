@@ -24,14 +24,12 @@ public static class Harness
         return dir;
     }
 
-    /// <summary>A new process: statics reset; the save folder is new unless keepSave.</summary>
+    /// <summary>A new process: statics reset (this class's too); the save folder is new unless keepSave.</summary>
     public static GameObject Launch(string name = "GameStart", bool keepSave = false)
     {
+        var save = keepSave ? Save : null;
         Engine.Reset();
-        if (!keepSave || Save == null)
-        {
-            Save = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        }
+        Save = save ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Engine.Setup(Repo, Save);
         Logs.Clear();
         EngineConfig.LogSink = (c, s, t) =>
