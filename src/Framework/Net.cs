@@ -19,7 +19,7 @@ namespace Framework
 			netConnector.onConnect += OnConnect;
 			netConnector.onClose += OnClose;
 			netConnector.onData += OnData;
-			netPacking = NetPackingFactory.Create(packing);
+			NetPacking = NetPackingFactory.Create(packing);
 
 			Common.OnEvent("app_update", OnUpdate);
 		}
@@ -36,8 +36,7 @@ namespace Framework
 			get {
 				return netPacking;
 			}
-			// Setting this also copies the packing's heartbeat to the connector. The constructor
-			// assigns the field directly and so skips that copy.
+			// Setting this also copies the packing's heartbeat to the connector.
 			set {
 				SetNetPacking(value);
 			}

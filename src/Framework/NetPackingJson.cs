@@ -9,7 +9,7 @@ namespace Framework
 		/// <summary>
 		/// Sent as {"_id":"hb"} using the text framing.
 		/// </summary>
-		static byte[] heartbeat = Encoding.UTF8.GetBytes(@"{""_id"":""hb""}");
+		static byte[] heartbeat = Encoding.UTF8.GetBytes(@"{""_id"":""hb""}" + "\r\n");
 		private static NetPackingJson instance;
 
 		public static NetPackingJson Instance
