@@ -32,9 +32,9 @@ namespace Framework
         {
             if (status != Status.Closed)
             {
+                status = Status.Closed;
                 if (networkStream != null) { networkStream.Close(); }
                 if (tcpClient != null) { tcpClient.Close(); }
-                status = Status.Closed;
                 if (onClose != null) { onClose(err); }
             }
         }
@@ -85,7 +85,9 @@ namespace Framework
 
         protected void OnReadCallBack(IAsyncResult result)
         {
-            int len = networkStream.EndRead(result);
+            int len = 0;
+            try { len = networkStream.EndRead(result); }
+            catch (Exception e) { Close("Read error: " + e.Message); return; }
             if (len <= 0)
             {
                 Close("Connection is closed by server.");
