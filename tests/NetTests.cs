@@ -79,8 +79,7 @@ public class NetTests : IDisposable
         var package = (PJson)Activator.CreateInstance(typeof(TestNetSystem).GetNestedType("CTest", BindingFlags.NonPublic));
         App.Net.OnEvent("connected", a => package.Send());
         App.Net.Connect();
-        Assert.True(Until(() => Count("TestPackage Handle:") == 1));
-        Assert.Contains("\"_id\":\"9999\"", Harness.Logs.Last());
+        Assert.True(Until(() => Count("TestPackage Handle:{\"serverlist\":null,\"errno\":0,\"errmsg\":null,\"_id\":\"9999\"}") == 1));
     }
 
     [Fact]
