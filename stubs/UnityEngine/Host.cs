@@ -159,7 +159,7 @@ namespace UnityEngine
 
         // ---- the screen print ----
 
-        /// <summary>Each canvas root in drawing order, its active windows, and their visible texts, buttons and fields.</summary>
+        /// <summary>Each canvas root in drawing order, its active windows, and their visible texts, buttons and fields; then the sounds playing (the speaker's stand-in).</summary>
         public static string Screen()
         {
             var sb = new StringBuilder();
@@ -171,6 +171,10 @@ namespace UnityEngine
                     sb.AppendLine("  " + w.name);
                     Print(w, w, "    ", sb);
                 }
+            }
+            foreach (var s in Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying))
+            {
+                sb.AppendLine("(sound) " + s.name + ": " + s.clip.name);
             }
             return sb.ToString();
         }
