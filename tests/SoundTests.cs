@@ -44,4 +44,20 @@ public class SoundTests
         Engine.Wait(1.5f);
         Assert.Empty(Object.FindObjectsOfType<AudioSource>());
     }
+
+    [Fact]
+    public void GameMusicStartsTheNextTrackTwoSecondsAfterOneEnds()
+    {
+        Harness.Launch();
+        App.Data.GuideStep = 2;
+        Engine.Click("BtnPlay");
+        Assert.Contains("(sound) AudioSource(Clone)m: music", Engine.Screen());
+        Engine.Wait(3.1f);
+        Assert.DoesNotContain("Clone)m", Engine.Screen());
+        Engine.Wait(1.8f);
+        Assert.DoesNotContain("Clone)m", Engine.Screen());
+        Engine.Wait(0.2f);
+        Assert.Contains("(sound) AudioSource(Clone)m: music", Engine.Screen());
+        Assert.Empty(Harness.Errors);
+    }
 }
