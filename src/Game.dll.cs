@@ -18,7 +18,7 @@ public static class C
 
 	public static void BuyMoney()
 	{
-		App.SDK.Buy(0);
+		App.SDK.Buy("money");
 	}
 
 	public static void ImportMoney()

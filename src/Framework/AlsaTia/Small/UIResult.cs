@@ -82,7 +82,7 @@ namespace Framework.AlsaTia.Small
 			UIDialog.ShowDialog2(1004, -1, 1005, ()=>{
 				Framework.App.SDK.RestoreTransactions();
 			}, 1006, ()=>{
-				Framework.App.SDK.Buy(0);
+				Framework.App.SDK.Buy("noads");
 			}, UIShowLevel.Default).SetTouchHide(true);
 		}
 
