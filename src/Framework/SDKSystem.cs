@@ -149,6 +149,7 @@ namespace Framework
         }
         public void OnInitializeFailed(InitializationFailureReason error)
         {
+            OnInitializeFailed2(error);
         }
 
         public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e) {
@@ -166,6 +167,7 @@ namespace Framework
             UITip.ShowTip (string.Format (Common.String(15),p.ToString()));
         }
         public void OnPurchaseFailed(Product i, PurchaseFailureReason p) {
+            OnPurchaseFailed2(i, p);
         }
 
         bool ValidateReceipt(string receipt)
