@@ -169,6 +169,7 @@ namespace Framework
 
 		protected override void OnSDKPay(object[] p)
 		{
+			base.OnSDKPay(p);
 			var sku = (string)p[0];
 			print("on pay:" + sku);
 			if (sku == "money")
