@@ -176,6 +176,10 @@ namespace UnityEngine
             {
                 sb.AppendLine("(sound) " + s.name + ": " + s.clip.name);
             }
+            if (admob.Admob.Instance().bannerShowing)
+            {
+                sb.AppendLine("(ad) banner");
+            }
             return sb.ToString();
         }
 
