@@ -151,7 +151,7 @@ public class GameTests
         g.player.AddPower(next.role.Power - g.player.Power);
         Engine.Click("tabs/0");
         Engine.Click("tabs/2");
-        Engine.Click("fight/content/0/fight");
+        Engine.Click("fight/content/0#1/fight");
         Engine.Click("UIDialogAppoint/bg/BtnPositive");
         Assert.True(App.UI.IsShowing("UIResult"));
         Assert.Contains("Killed in a duel by " + next.role.Name, Engine.Screen());

@@ -45,7 +45,9 @@ namespace UnityEngine
             var names = new List<string>();
             for (var t = go.transform; t != null; t = t.parent)
             {
-                names.Insert(0, t.name);
+                // A sibling with k earlier siblings of its name (list rows) is "name#k".
+                var k = t.parent == null ? 0 : t.parent.__children.TakeWhile(c => c != t).Count(c => c.name == t.name);
+                names.Insert(0, k == 0 ? t.name : t.name + "#" + k);
             }
             return string.Join("/", names);
         }
