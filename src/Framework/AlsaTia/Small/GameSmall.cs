@@ -100,9 +100,10 @@ namespace Framework.AlsaTia.Small {
 				player.Deserialize(string.Empty, (JsonObject)r["player"]);
 
 				JsonArray arr = (JsonArray)r["placeIds"];
+				// The saved list replaces the one read from config.
+				placeIds.Clear();
 				foreach (object c in arr) {
 					string id = c.AsString();
-					// Appends to the list already loaded from config instead of replacing it.
 					placeIds.Add(id);
 				}
 
