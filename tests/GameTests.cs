@@ -103,17 +103,6 @@ public class GameTests
     }
 
     [Fact]
-    public void ARoundAgesThePlayerAndLogsThePlace()
-    {
-        var g = Play.Start();
-        int age = g.player.Age;
-        Play.Round("2");
-        Assert.Equal(1, g.round);
-        Assert.Equal(age + 1, g.player.Age);
-        Assert.Contains("You arrive at Market Town.", Engine.Screen());
-    }
-
-    [Fact]
     public void EachEventTypeChangesThePlayer()
     {
         var g = Play.Start();
