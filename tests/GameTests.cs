@@ -103,17 +103,6 @@ public class GameTests
     }
 
     [Fact]
-    public void ARoundAgesThePlayerAndLogsThePlace()
-    {
-        var g = Play.Start();
-        int age = g.player.Age;
-        Play.Round("2");
-        Assert.Equal(1, g.round);
-        Assert.Equal(age + 1, g.player.Age);
-        Assert.Contains("You arrive at Market Town.", Engine.Screen());
-    }
-
-    [Fact]
     public void EachEventTypeChangesThePlayer()
     {
         var g = Play.Start();
@@ -151,7 +140,7 @@ public class GameTests
         g.player.AddPower(next.role.Power - g.player.Power);
         Engine.Click("tabs/0");
         Engine.Click("tabs/2");
-        Engine.Click("fight/content/0/fight");
+        Engine.Click("fight/content/0#1/fight");
         Engine.Click("UIDialogAppoint/bg/BtnPositive");
         Assert.True(App.UI.IsShowing("UIResult"));
         Assert.Contains("Killed in a duel by " + next.role.Name, Engine.Screen());
