@@ -125,6 +125,9 @@ public class ControlTests
         Engine.Drag("fan", 10, -40);
         // The fan snaps to the nearest of four directions; the last frame is after the release.
         Assert.Equal(new Vector2(0, -1), axes[axes.Count - 2]);
+        // The exact down-left diagonal is a region boundary: it snaps too.
+        Engine.Drag("fan", -40, -40);
+        Assert.Equal(new Vector2(0, -1), axes[axes.Count - 2]);
         Assert.Empty(Harness.Errors);
     }
 }

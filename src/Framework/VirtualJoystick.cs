@@ -96,7 +96,7 @@ namespace Framework
 			float angle = Mathf.Atan2(y, x);
 			// Wraps the lower-left boundary so that after the quarter-turn shift the angle lies in
 			// (0, 2π], giving regions 1..4; e.g. (0,-1) gives -π/2 + π/4 → 0.5 → region 1.
-			if (angle <= -0.75f * Mathf.PI) {
+			if (angle < -0.75f * Mathf.PI) {
 				angle += 2 * Mathf.PI;
 			}
 			angle += 0.25f * Mathf.PI;
@@ -186,8 +186,6 @@ namespace Framework
 				if (x * x + y * y >= minRadius2) {
 					//有效的点击区域分类的进行判断
 					int r = AxisToRegion(x, y);
-					// AxisToRegion can return 4, one past buttonAxes; the array is indexed with
-					// that value as is.
 					Vector2 v = buttonAxes[r];
 					float n = joystickRadius > 0 ? joystickRadius : 1;
 					//直接调整轮盘的值
