@@ -19,6 +19,10 @@ static class Program
         }
         Engine.Setup(repo, Environment.GetEnvironmentVariable("GAME_DATA") ?? Path.Combine(repo, ".save"));
         EngineConfig.LogSink = Print;
+        if (Environment.GetEnvironmentVariable("GAME_LANG") is string lang)
+        {
+            EngineConfig.Language = Enum.Parse<SystemLanguage>(lang);
+        }
         Engine.Create(args.Length > 0 ? args[0] : typeof(GameStart).Name);
         Engine.Wait(1f);
         Console.WriteLine(Usage);
