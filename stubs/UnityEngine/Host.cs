@@ -71,7 +71,7 @@ namespace UnityEngine
                 }
             }
             return AllObjects().Select((go, i) => new { go, i })
-                .Where(x => x.go.activeInHierarchy && PathOf(x.go).EndsWith("/" + path))
+                .Where(x => x.go.activeInHierarchy && ("/" + PathOf(x.go)).EndsWith("/" + path))
                 .OrderBy(x => Order(x.go)).ThenBy(x => x.i).Select(x => x.go).LastOrDefault();
         }
 
