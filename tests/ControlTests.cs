@@ -61,7 +61,7 @@ public class ControlTests
         Engine.Wait(2f);
         Assert.Equal(1, pages.CurSel);
         Assert.Equal(new[] { 1 }, shown);
-        Assert.Equal(0.5f, pages.scrollRect.horizontalNormalizedPosition, 2);
+        Assert.Equal(0.5f, pages.scrollRect.normalizedPosition.x, 2);
     }
 
     [Fact]

@@ -21,7 +21,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
 
         public float aspect
         {
@@ -56,11 +55,6 @@ namespace UnityEngine
         public void SetAlpha(float a)
         {
             alpha = a;
-        }
-
-        public float GetAlpha()
-        {
-            return alpha;
         }
     }
 
@@ -121,19 +115,9 @@ namespace UnityEngine
             playedFrame = Time.frameCount;
         }
 
-        public void Play(string stateName)
-        {
-            Play(StringToHash(stateName), 0, 0f);
-        }
-
         public void SetBool(string name, bool value)
         {
             __bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return __bools.TryGetValue(name, out var v) && v;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -150,8 +134,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; private set; }
-        public int frequency { get; private set; }
-        public int channels { get; private set; }
 
         internal static AudioClip FromWav(string name, byte[] wav)
         {
@@ -163,8 +145,6 @@ namespace UnityEngine
                 int size = BitConverter.ToInt32(wav, i + 4);
                 if (id == "fmt ")
                 {
-                    clip.channels = BitConverter.ToInt16(wav, i + 10);
-                    clip.frequency = BitConverter.ToInt32(wav, i + 12);
                     bytesPerSecond = BitConverter.ToInt32(wav, i + 16);
                 }
                 else if (id == "data")
@@ -185,7 +165,6 @@ namespace UnityEngine
         public bool loop;
         public float volume = 1f;
         public bool playOnAwake;
-        public bool mute;
         bool playing;
         bool paused;
         float playedBefore;

@@ -652,14 +652,6 @@ namespace UnityEngine
             }
         }
 
-        public static void Frames(int n)
-        {
-            for (int i = 0; i < n; i++)
-            {
-                Frame();
-            }
-        }
-
         // ---- reset ----
 
         /// <summary>

@@ -44,11 +44,6 @@ namespace UnityEngine.EventSystems
         }
 
         internal EventSystem currentInputModule;
-
-        public GameObject selectedObject
-        {
-            get { return currentInputModule ? currentInputModule.currentSelectedGameObject : null; }
-        }
     }
 
     public class AxisEventData : BaseEventData
@@ -56,8 +51,6 @@ namespace UnityEngine.EventSystems
         public AxisEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
-
-        public Vector2 moveVector { get; set; }
     }
 
     public struct RaycastResult
@@ -79,13 +72,10 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public Vector2 scrollDelta { get; set; }
         public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
         public int clickCount { get; set; }
-        public float clickTime { get; set; }
         public Camera pressEventCamera { get { return null; } }
-        public Camera enterEventCamera { get { return null; } }
     }
 
     public class UIBehaviour : MonoBehaviour

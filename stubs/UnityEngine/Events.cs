@@ -72,11 +72,6 @@ namespace UnityEngine.Events
             }
         }
 
-        protected void Remove(Delegate d)
-        {
-            __listeners.Remove(d);
-        }
-
         protected void Fire(params object[] args)
         {
             foreach (var call in m_PersistentCalls.ToArray())
@@ -112,7 +107,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { Fire(); }
     }
 
@@ -120,7 +114,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { Fire(arg0); }
     }
 
@@ -128,7 +121,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
         public void Invoke(T0 arg0, T1 arg1) { Fire(arg0, arg1); }
     }
 }

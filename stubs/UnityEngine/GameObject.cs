@@ -152,10 +152,5 @@ namespace UnityEngine
                 Collect(child, includeInactive, list);
             }
         }
-
-        public static GameObject Find(string path)
-        {
-            return Engine.Find(path);
-        }
     }
 }

@@ -78,11 +78,6 @@ namespace UnityEngine
             Engine.Destroy(obj);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -109,12 +104,6 @@ namespace UnityEngine
                 }
             }
             return list.ToArray();
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            var all = FindObjectsOfType<T>();
-            return all.Length > 0 ? all[0] : null;
         }
     }
 }

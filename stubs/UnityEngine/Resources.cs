@@ -1,6 +1,6 @@
 // Stand-in for Unity's asset loading (Unity engine): Resources (views, blank sprites, .wav clips,
 // text), asset bundles (one JSON object of named views), WWW/WWWForm for file and http urls,
-// scene loading by view, and the Sprite/Texture2D/TextAsset asset types.
+// scene loading by view, and the Sprite and Texture2D types.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,20 +59,16 @@ namespace UnityEngine
                 var file = FindFile(root, path + ".json");
                 if (file != null)
                 {
-                    if (!cache.TryGetValue(file, out var prefab))
-                    {
-                        prefab = Views.Build(File.ReadAllText(file), Path.GetFileName(path));
-                        cache[file] = prefab;
-                    }
+                    var prefab = Cached(file, () => Views.Build(File.ReadAllText(file), Path.GetFileName(path)));
                     return typeof(Component).IsAssignableFrom(type) ? ((GameObject)prefab).GetComponent(type) : prefab;
                 }
             }
-            if (any || type == typeof(Sprite) || type == typeof(Texture2D))
+            if (any || type == typeof(Sprite))
             {
                 var file = FindFile(root, path + ".png");
                 if (file != null)
                 {
-                    return Cached(file, () => type == typeof(Texture2D) ? (Object)new Texture2D(1, 1) { name = Path.GetFileName(path) } : new Sprite { name = Path.GetFileName(path) });
+                    return Cached(file, () => new Sprite { name = Path.GetFileName(path) });
                 }
             }
             if (any || type == typeof(AudioClip))
@@ -81,14 +77,6 @@ namespace UnityEngine
                 if (file != null)
                 {
                     return Cached(file, () => AudioClip.FromWav(Path.GetFileName(path), File.ReadAllBytes(file)));
-                }
-            }
-            if (any || type == typeof(TextAsset))
-            {
-                var file = FindFile(root, path + ".txt") ?? FindFile(root, path + ".bytes");
-                if (file != null)
-                {
-                    return Cached(file, () => new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) });
                 }
             }
             return null;
@@ -218,19 +206,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class TextAsset : Object
-    {
-        readonly byte[] data;
-
-        public TextAsset(byte[] data)
-        {
-            this.data = data;
-        }
-
-        public byte[] bytes { get { return data; } }
-        public string text { get { return Encoding.UTF8.GetString(data); } }
-    }
-
     /// <summary>A bundle file is one JSON object whose members are named views.</summary>
     public sealed class AssetBundle : Object
     {
@@ -257,21 +232,6 @@ namespace UnityEngine
             }
             loaded.Add(key);
             return b;
-        }
-
-        public static AssetBundle LoadFromFile(string path)
-        {
-            return File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
-        }
-
-        public string[] GetAllAssetNames()
-        {
-            return views.Keys.ToArray();
-        }
-
-        public bool Contains(string name)
-        {
-            return views.ContainsKey(name);
         }
 
         public Object LoadAsset(string name)

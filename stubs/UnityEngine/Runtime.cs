@@ -46,12 +46,6 @@ namespace UnityEngine
         Exception
     }
 
-    public enum RuntimePlatform
-    {
-        WindowsEditor = 7,
-        Android = 11
-    }
-
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -66,7 +60,6 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get { return EngineConfig.Language; } }
         public static bool isPlaying { get { return true; } }
         public static string bundleIdentifier { get { return "com.example.game"; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.WindowsEditor; } }
 
         public static void OpenURL(string url)
         {
@@ -86,11 +79,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Application.Log(Convert.ToString(message), "", LogType.Log);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Log(string.Format(format, args));
         }
 
         public static void LogWarning(object message)
@@ -287,17 +275,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Data[key] = JsonValue.Create(value);
-            Save();
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Data.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Data.Remove(key);
             Save();
         }
 

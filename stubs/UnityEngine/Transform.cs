@@ -69,12 +69,6 @@ namespace UnityEngine
             }
         }
 
-        public Quaternion rotation
-        {
-            get { return localRotation; }
-            set { localRotation = value; }
-        }
-
         Vector3 ToLocal(Vector3 world)
         {
             var p = position;
@@ -190,31 +184,9 @@ namespace UnityEngine
             SetSiblingIndex(int.MaxValue);
         }
 
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; t != null; t = t.__parent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public void Translate(float x, float y, float z)
         {
             localPosition = new Vector3(localPosition.x + x, localPosition.y + y, localPosition.z + z);
-        }
-
-        public void Translate(Vector3 v)
-        {
-            Translate(v.x, v.y, v.z);
         }
     }
 

@@ -67,7 +67,6 @@ namespace UnityEngine.UI
         public Sprite sprite;
         public Type type;
         public float fillAmount = 1f;
-        public bool preserveAspect;
     }
 
     public class Text : MaskableGraphic
@@ -75,7 +74,6 @@ namespace UnityEngine.UI
         public string m_Text = "";
         public int fontSize = 14;
         public TextAnchor alignment;
-        public bool supportRichText = true;
 
         public virtual string text
         {
@@ -115,11 +113,6 @@ namespace UnityEngine.UI
         {
             get { return m_Interactable; }
             set { m_Interactable = value; }
-        }
-
-        public bool IsInteractable()
-        {
-            return m_Interactable;
         }
 
         public virtual void OnPointerDown(PointerEventData eventData)
@@ -306,18 +299,6 @@ namespace UnityEngine.UI
             set { m_NormalizedPosition = value; }
         }
 
-        public float horizontalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.x; }
-            set { m_NormalizedPosition.x = value; }
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.y; }
-            set { m_NormalizedPosition.y = value; }
-        }
-
         public virtual void OnInitializePotentialDrag(PointerEventData eventData)
         {
         }
@@ -429,13 +410,6 @@ namespace UnityEngine.UI
             RefreshShownValue();
         }
 
-        public void ClearOptions()
-        {
-            options.Clear();
-            m_Value = 0;
-            RefreshShownValue();
-        }
-
         public void RefreshShownValue()
         {
             if (captionText != null)
@@ -478,8 +452,6 @@ namespace UnityEngine.UI
 
     public class LayoutElement : UIBehaviour
     {
-        public float minWidth = -1f;
-        public float minHeight = -1f;
         public float m_PreferredWidth = -1f;
         public float m_PreferredHeight = -1f;
 

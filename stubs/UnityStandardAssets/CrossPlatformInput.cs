@@ -53,11 +53,6 @@ namespace UnityStandardAssets.CrossPlatformInput
             axes.Remove(name);
         }
 
-        public static bool AxisExists(string name)
-        {
-            return axes.ContainsKey(name);
-        }
-
         public static float GetAxis(string name)
         {
             return axes.TryGetValue(name, out var a) ? a.GetValue : 0f;
