@@ -27,11 +27,6 @@ namespace Framework
             return f != null ? f.GetValue(obj) : null;
         }
 
-        public static object GetFieldValue(object o, string name)
-        {
-            return GetFieldValue(o.GetType(), name, o);
-        }
-
         /// <summary>
         /// A method is called with no arguments and its result returned; a field or property gives
         /// its value. A null target or a missing member gives null.
