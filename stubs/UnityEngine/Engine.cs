@@ -78,11 +78,6 @@ namespace UnityEngine
             }
         }
 
-        internal static List<GameObject> Roots
-        {
-            get { return roots; }
-        }
-
         internal static void SetAsset(GameObject go, bool asset)
         {
             go.__asset = asset;
@@ -329,18 +324,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour mb)
                 {
-                    StopCoroutines(mb);
-                    CancelInvoke(mb, null);
-                    if (mb.__enableSent)
-                    {
-                        mb.__enableSent = false;
-                        Send(mb, "OnDisable");
-                    }
-                    if (mb.__awoken)
-                    {
-                        Send(mb, "OnDestroy");
-                    }
-                    behaviours.Remove(mb);
+                    End(mb);
                 }
                 c.__destroyed = true;
                 c.gameObject.__components.Remove(c);
@@ -351,6 +335,23 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A behaviour going away: its coroutines and invokes end, OnDisable if enabled, OnDestroy if awoken.</summary>
+        static void End(MonoBehaviour mb)
+        {
+            StopCoroutines(mb);
+            CancelInvoke(mb, null);
+            if (mb.__enableSent)
+            {
+                mb.__enableSent = false;
+                Send(mb, "OnDisable");
+            }
+            if (mb.__awoken)
+            {
+                Send(mb, "OnDestroy");
+            }
+            behaviours.Remove(mb);
+        }
+
         static void Kill(Transform t)
         {
             var go = t.gameObject;
@@ -358,13 +359,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour mb)
                 {
-                    StopCoroutines(mb);
-                    CancelInvoke(mb, null);
-                    if (mb.__awoken)
-                    {
-                        Send(mb, "OnDestroy");
-                    }
-                    behaviours.Remove(mb);
+                    End(mb);
                 }
             }
             foreach (var child in t.__children.ToArray())
