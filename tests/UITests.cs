@@ -21,7 +21,7 @@ public class UITests
     }
 
     [Fact]
-    public void GuidePagesAndItsHideMovesTheStepOn()
+    public void GuidePagesAndItsHideKeepsTheFirstRunProfile()
     {
         Harness.Launch();
         Engine.Click("BtnAsk");
@@ -32,7 +32,10 @@ public class UITests
         Assert.Contains("<x> tabs/1", Engine.Screen());
         Engine.Click("UIGuide/BtnHide");
         Assert.DoesNotContain("UIGuide", Engine.Screen());
-        Assert.Equal(1, App.Data.GuideStep);
+        Assert.Equal(0, App.Data.GuideStep);
+        Engine.Click("BtnPlay");
+        Engine.Wait(2f);
+        Assert.True(App.UI.IsShowing("UIDialogUserEdit"));
         Assert.Empty(Harness.Errors);
     }
 

@@ -76,7 +76,10 @@ namespace Framework.AlsaTia.Small {
 				GameBase.active.PauseGame(false);
 				Common.OffEvent("guide_end", OnGuideEnd);
 			}
-			App.Data.NextGuide();
+			// Closing the guide window moves the guide on only while it is at Guide1.
+			if (App.Data.GuideStep == UserGuideType.Guide1) {
+				App.Data.NextGuide();
+			}
 		}
 
 		/// <summary>
