@@ -355,15 +355,9 @@ public class GameEventSystem : GameSystem
 		if (App.Data.GuideStep == 0)
 			return;
 
-		// Choice events sort last, so stat and item events of the same round apply first; the
-		// random comparer shuffles the rest, although it is not a consistent ordering.
-		eventData.Sort((a,b)=> {
-			int al = IsChoiceEvent(a.id) ? 1 : 0;
-			int bl = IsChoiceEvent(b.id) ? 1 : 0;
-			if (al != bl)
-				return al - bl;
-			return UnityEngine.Random.Range(0f, 1f) < 0.5f ? -1 : 1;
-		});
+		// Choice events sort last, so stat and item events of the same round apply first; one
+		// random key drawn per event shuffles the rest.
+		eventData = eventData.OrderBy(e => IsChoiceEvent(e.id) ? 1 : 0).ThenBy(e => UnityEngine.Random.Range(0f, 1f)).ToList();
 		
 		for (int i = 0; i < eventData.Count; i++)
 		{
