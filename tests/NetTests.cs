@@ -120,8 +120,10 @@ public class NetTests : IDisposable
         Launch();
         App.Net.Connect();
         Assert.True(Until(() => Count("net connected.") == 1));
+        Assert.Equal(0, Count("net closed"));
         StopServer();
-        Assert.True(Until(() => Count("reconnect 1..") == 1));
+        Assert.True(Until(() => Count("net closed: Update: connect failed with error.") == 1));
+        Assert.Equal(1, Count("reconnect 1.."));
         StartServer();
         Assert.True(Until(() => Count("net connected.") == 2));
     }

@@ -29,7 +29,7 @@ namespace Framework
         //socket
         public bool Create( AddressFamily family = AddressFamily.InterNetwork, SocketType type = SocketType.Stream)
         {
-            Close ();
+            if (s != null) { s.Close(); }
             s = new Socket (family, type, ProtocolType.IP);
             s.SendBufferSize = SEND_BUF_SIZE;
             s.ReceiveBufferSize = RECV_BUF_SIZE;
@@ -190,7 +190,7 @@ namespace Framework
             }
             catch (SocketException e)
             {
-                if (e.NativeErrorCode.Equals(10035) || e.NativeErrorCode.Equals(10036)) { timeMark = DateTime.Now; return; }                
+                if (e.SocketErrorCode == SocketError.WouldBlock || e.SocketErrorCode == SocketError.InProgress) { timeMark = DateTime.Now; return; }                
                 Close("Connect error: " + e.Message); return;
             }
             catch (Exception e)
