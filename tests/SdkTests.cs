@@ -71,15 +71,16 @@ public class SdkTests
     {
         Harness.Launch();
         App.Data.GuideStep = 2;
-        DataSystem.Money = 500;
         Engine.Click("BtnPlay");
         Play.Close();
         int money = Play.Game.player.Money;
         Engine.Click("tabs/3");
+        StoreStandIn.ApproveNext("money");
+        Engine.Click("money/buy");
         Engine.Click("money/use");
         Engine.Type("UIDialogMoney/bg/input", "300");
         Engine.Click("UIDialogMoney/bg/BtnPositive");
-        Assert.Equal(200, DataSystem.Money);
+        Assert.Equal(App.Data.moneyBuy - 300, DataSystem.Money);
         Assert.Equal(money + 300, Play.Game.player.Money);
         Shows("Moved 300 coins into this life.");
         C.MoreMoney();
@@ -87,20 +88,25 @@ public class SdkTests
     }
 
     [Fact]
-    public void EachAdRowGrantsAnItemAndCountsDown()
+    public void EachAdRowGrantsAnItemAndCountsDownToZero()
     {
         var p = Play.Start().player;
         Engine.Click("tabs/3");
         foreach (var row in new[] { "video", "inter" })
         {
-            int items = p.GetThingCount("3001") + p.GetThingCount("3003"), money = p.Money;
-            Engine.Click(row + "/use");
-            Assert.True(p.GetThingCount("3001") + p.GetThingCount("3003") == items + 1 || p.Money > money);
-            Assert.Contains(row + "/num: 2 left", Engine.Screen());
+            for (int left = 2; left >= -1; left--)
+            {
+                int items = p.GetThingCount("3001") + p.GetThingCount("3003"), money = p.Money;
+                Engine.Click(row + "/use");
+                Engine.Wait(0.1f);
+                Assert.Equal(left >= 0, p.GetThingCount("3001") + p.GetThingCount("3003") == items + 1 || p.Money > money);
+                Assert.Contains(row + "/num: " + System.Math.Max(left, 0) + " left", Engine.Screen());
+            }
+            Assert.Contains(row + "/use] Watch (off)", Engine.Screen());
         }
         Harness.Relaunch();
-        Assert.Equal(2, App.Data.GetAdsTimes(AdsType.Video));
-        Assert.Equal(2, App.Data.GetAdsTimes(AdsType.Inter));
+        Assert.Equal(0, App.Data.GetAdsTimes(AdsType.Video));
+        Assert.Equal(0, App.Data.GetAdsTimes(AdsType.Inter));
     }
 
     static int Interstitials()

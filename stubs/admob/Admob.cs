@@ -1,5 +1,5 @@
-// Stand-in for the Admob ad plug-in (admob.Admob, an ad service): ads load at once; a shown ad plays
-// through its events at once (interstitial: opened, left application, closed; rewarded video:
+// Stand-in for the Admob ad plug-in (admob.Admob, an ad service): a load is ready on the next
+// frame; a shown ad plays through its events at once (interstitial: opened, left application, closed; rewarded video:
 // opened, rewarded, closed); the banner shows and hides.
 using UnityEngine;
 
@@ -57,7 +57,7 @@ namespace admob
 
         public void loadInterstitial()
         {
-            interReady = true;
+            NextFrame(() => interReady = true);
         }
 
         public void showInterstitial()
@@ -80,7 +80,19 @@ namespace admob
 
         public void loadRewardedVideo(string id)
         {
-            videoReady = true;
+            NextFrame(() => videoReady = true);
+        }
+
+        /// <summary>A real load takes time: it finishes on a later frame, never within the call.</summary>
+        static void NextFrame(System.Action done)
+        {
+            System.Action<float, float> tick = null;
+            tick = (dt, unscaledDt) =>
+            {
+                Engine.Ticked -= tick;
+                done();
+            };
+            Engine.Ticked += tick;
         }
 
         public void showRewardedVideo()
