@@ -17,10 +17,10 @@ public class NetTests : IDisposable
     int port;
     NetRequest request;
 
-    void StartServer()
+    void StartServer(string mode = "")
     {
         var dll = Path.Combine(AppContext.BaseDirectory, "Server.dll");
-        server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" " + port) { RedirectStandardOutput = true });
+        server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" " + mode + port) { RedirectStandardOutput = true });
         port = int.Parse(server.StandardOutput.ReadLine().Split(':').Last());
     }
 
@@ -126,6 +126,19 @@ public class NetTests : IDisposable
         Assert.Equal(1, Count("reconnect 1.."));
         StartServer();
         Assert.True(Until(() => Count("net connected.") == 2));
+    }
+
+    [Fact]
+    public void LoadWWWGetsAndPostsThroughHttp()
+    {
+        StartServer("http ");
+        Harness.Launch();
+        var url = "http://localhost:" + port + "/server/";
+        Assert.Equal("GET /server/get.php?user=dallevio&pwd=123", LoadWWW.LoadSync(url + "get.php?user=dallevio&pwd=123").text);
+        var form = new WWWForm();
+        form.AddField("user", "dallevio");
+        form.AddField("pwd", "123");
+        Assert.Equal("POST /server/post.php user=dallevio&pwd=123", LoadWWW.LoadSync(url + "post.php", form).text);
     }
 
     [Fact]
