@@ -94,8 +94,9 @@ namespace Framework
 				return -1;
 			}
 			float angle = Mathf.Atan2(y, x);
-			// Wraps the lower-left boundary so that after the quarter-turn shift the angle lies in
-			// (0, 2π], giving regions 1..4; e.g. (0,-1) gives -π/2 + π/4 → 0.5 → region 1.
+			// Wraps the lower-left quarter so that after the eighth-turn shift the angle lies in
+			// [-π/2, 3π/2), giving regions 0..3 as in buttonAxes; e.g. (0,-1) gives -π/2 + π/4 →
+			// 0.5 → region 0.
 			if (angle < -0.75f * Mathf.PI) {
 				angle += 2 * Mathf.PI;
 			}

@@ -513,8 +513,8 @@ namespace Framework.AlsaTia.Small {
 			// ends.
 			int i = 101 + Common.RandomValue(6);
 			AudioSource source = Framework.App.Sound.PlayMusic(i);
-			// No source while music is off, and no clip while its sound file is missing.
-			if (!source || !source.clip) {
+			// No source while music is off.
+			if (!source) {
 				return;
 			}
 			float t = source.clip.length + 2;
