@@ -267,6 +267,10 @@ public class GameTests
         Assert.Contains("fight/power: 权力 " + g.player.Power, Engine.Screen());
         Harness.Relaunch();
         Assert.Equal(SystemLanguage.ChineseSimplified, Common.AppLanguage);
+        Assert.Contains("[BtnPlay] 开始游戏", Engine.Screen());
+        Common.AppLanguage = SystemLanguage.English;
+        Assert.Contains("[BtnPlay] Play", Engine.Screen());
+        Common.AppLanguage = SystemLanguage.ChineseSimplified;
         Engine.Click("BtnPlay");
         Play.Round("1");
         Assert.Contains("你来到了故乡村。", Engine.Screen());
