@@ -266,6 +266,7 @@ public class GameTests
         Engine.Click("tabs/2");
         Common.AppLanguage = SystemLanguage.ChineseSimplified;
         Assert.Contains("fight/power: 权力 " + g.player.Power, Engine.Screen());
+        Assert.DoesNotContain("Missing String", Engine.Screen());
         Harness.Relaunch();
         Assert.Equal(SystemLanguage.ChineseSimplified, Common.AppLanguage);
         Assert.Contains("[BtnPlay] 开始游戏", Engine.Screen());

@@ -85,10 +85,10 @@ namespace Framework
 
 		public void UpdateText() {
 			// A stored format id takes priority; raw or plain-id text clears it through
-			// ResetFormat.
+			// ResetFormat, and raw text (no textId) is left as it is.
 			if (formatId != null) {
 				SetTextFormatId(formatId, args);
-			} else {
+			} else if (textId.Length > 0) {
 				SetText(textId);
 			}
 		}
