@@ -1,6 +1,7 @@
-// Stand-in for the Admob ad plug-in (admob.Admob, an ad service): a load is ready on the next
-// frame; a shown ad plays through its events at once (interstitial: opened, left application, closed; rewarded video:
-// opened, rewarded, closed); the banner shows and hides.
+// Stand-in for the Admob ad plug-in (admob.Admob, an ad service): a load takes time and is ready
+// on the next frame (through Loom); a shown ad plays through its events at once (interstitial:
+// opened, left application, closed; rewarded video: opened, rewarded, closed); the banner shows
+// and hides.
 using UnityEngine;
 
 namespace admob
@@ -57,7 +58,7 @@ namespace admob
 
         public void loadInterstitial()
         {
-            NextFrame(() => interReady = true);
+            Loom.QueueOnMainThread(() => interReady = true);
         }
 
         public void showInterstitial()
@@ -80,19 +81,7 @@ namespace admob
 
         public void loadRewardedVideo(string id)
         {
-            NextFrame(() => videoReady = true);
-        }
-
-        /// <summary>A real load takes time: it finishes on a later frame, never within the call.</summary>
-        static void NextFrame(System.Action done)
-        {
-            System.Action<float, float> tick = null;
-            tick = (dt, unscaledDt) =>
-            {
-                Engine.Ticked -= tick;
-                done();
-            };
-            Engine.Ticked += tick;
+            Loom.QueueOnMainThread(() => videoReady = true);
         }
 
         public void showRewardedVideo()
