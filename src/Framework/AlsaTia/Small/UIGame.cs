@@ -51,7 +51,7 @@ namespace Framework.AlsaTia.Small {
 		}
 
 		/// <summary>
-		/// In mode "0" the next level id starts directly while it is below totalLevel; otherwise
+		/// In mode "0" the next level id starts directly up to totalLevel; otherwise
 		/// the current game restarts.
 		/// </summary>
 		void OnGameNext (System.Object p) {
@@ -59,7 +59,7 @@ namespace Framework.AlsaTia.Small {
 			if (game.Mode == "0") {
 				UILevel level = (UILevel)Framework.App.UI.GetWindow ("UILevel", false);
 				int id = int.Parse (GameBase.active.Id) + 1;
-				if (id < level.totalLevel) {
+				if (id <= level.totalLevel) {
 					game.SetStartParam (id.ToString ());
 					game.StartGame ();
 					return;

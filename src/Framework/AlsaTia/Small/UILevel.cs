@@ -69,7 +69,7 @@ namespace Framework.AlsaTia.Small
 			int num = go.name.GetIndex() + page * PageSize + 1;
 			int score = GameBase.GetScore ("0") + 1;
 
-			if (num < totalLevel) {
+			if (num <= totalLevel) {
 				Hide ();
 				string param=num.ToString()+";0";
 				Framework.App.UI.Show ("UIGame", param);
