@@ -137,12 +137,13 @@ namespace Framework.AlsaTia.Small {
 		}
 
 		/// <summary>
-		/// A run that has ended clears its record so it can't be resumed.
+		/// A run that has ended clears its record so it can't be resumed; before any start the record
+		/// is kept.
 		/// </summary>
 		public void SaveCurrent() {
 			if (!Over) {
 				Save ();
-			} else {
+			} else if (inited) {
 				ClearRecord ();
 			}
 		}
