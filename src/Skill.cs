@@ -49,7 +49,7 @@ public class Skill : Thing
 
 	public override int UpdatePower()
 	{
-		return CalcPower(level) + base.UpdatePower();
+		return CalcPower(level);
 	}
 
 	public override string Serialize(JsonObject d = null)
