@@ -53,6 +53,7 @@ public class UIAdsItem : ListCtrlItem
             curTimes = value;
             App.Data.SetAdsTimes(adsType, value);
             textNum.SetTextFormat(curTimes);
+            btn.interactable = ready && curTimes > 0;
         }
     }
 
@@ -83,8 +84,10 @@ public class UIAdsItem : ListCtrlItem
             // Interstitial ads use up a turn on click; video ads use one only on the rewarded
             // event.
             if (t == AdsType.Inter)
+            {
                 CurTimes = curTimes - 1;
-            Reward();
+                Reward();
+            }
         }
     }
 
