@@ -721,8 +721,8 @@ public class GameEventSystem : GameSystem
 					var ed = new EventData(id, 0, cond);
 					int index = 0;
 					// A real comparison branches to param2 when true or param3 when false; a bare
-					// value selects param2 to param5 by its value modulo 4, though a negative
-					// value gives a negative index.
+					// value selects param2 to param5 by its value modulo 4, a negative value
+					// counting back from param5.
 					if (ed.conds.Length > 1 || ed.conds[0].opr != Condition.Operator.None)
 					{
 						if (ed.CheckCondition())
@@ -735,7 +735,7 @@ public class GameEventSystem : GameSystem
 					else
 					{
 						var c = ed.conds[0];
-						index = c.ValueA % 4;
+						index = (c.ValueA % 4 + 4) % 4;
 					}
 					var did = jo["param" + (2 + index)].AsString();
 					if (did.Length > 0 && did != "0")

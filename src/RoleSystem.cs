@@ -281,8 +281,8 @@ public class RoleSystem : GameSystem
 	}
 
 	/// <summary>
-	/// Returns a random order and is used only to pick a random subset. Note that it is not a
-	/// consistent comparison.
+	/// Returns a random order. It is not a consistent comparison, so the power bands pick their
+	/// random subset by a random key instead.
 	/// </summary>
 	private static int CompareSpeed(JsonObject a, JsonObject b)
 	{
@@ -328,7 +328,7 @@ public class RoleSystem : GameSystem
 			var count = counts[i];
 			if (list.Count > count)
 			{
-				list.Sort(CompareSpeed);
+				list = list.OrderBy(o => UnityEngine.Random.Range(0f, 1f)).ToList();
 				list = list.GetRange(0, count);
 			}
 			data.AddRange(list);

@@ -77,8 +77,9 @@ public class TestAssetSystem : MonoBehaviour
         // asked for twice.
         _AssetSystemMultiLoad();
 
-        yield return App.Asset.LoadAsync(url, "p1");
-        var obj = App.Asset.LoadedObject;
+        var p1 = App.Asset.LoadAsync(url, "p1");
+        yield return p1;
+        var obj = p1.LoadedObject;
         Instantiate(obj).name = "App.Asset.LoadAsync test12/b";
     }
 
@@ -93,10 +94,11 @@ public class TestAssetSystem : MonoBehaviour
 
     IEnumerator _AssetSystemLoad(string url, string name, int i)
     {
-        yield return App.Asset.LoadAsync(url, name);
-        // LoadedObject is shared, so with several loads running at the same time this may give the
-        // result of another load.
-        var obj = App.Asset.LoadedObject;
+        var loader = App.Asset.LoadAsync(url, name);
+        yield return loader;
+        // App.Asset.LoadedObject is shared by the loads running at the same time, so each reads
+        // its own loader.
+        var obj = loader.LoadedObject;
         Instantiate(obj).name = "_AssetSystemLoad " + url + "/" + name + " " + i;
     }
 }

@@ -14,8 +14,8 @@ public class UIMoneyItem : ListCtrlItem
         // These child objects may not exist, so failed lookups are ignored.
         try
         {
-            transform.Find("/bg/use").gameObject.SetActive(true);
-            transform.Find("/bg/desc").gameObject.SetActive(true);
+            transform.Find("bg/use").gameObject.SetActive(true);
+            transform.Find("bg/desc").gameObject.SetActive(true);
         }
         catch (System.Exception) { }
         int num = DataSystem.Money;

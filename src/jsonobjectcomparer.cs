@@ -13,9 +13,9 @@ public class JsonObjectComparer : IEqualityComparer<JsonObject>
     
     public bool Equals(JsonObject x, JsonObject y)
     {
-        // A null x equals only a null y.
-        if(x==null)
-            return y==null;
+        // A null equals only a null.
+        if(x==null || y==null)
+            return x==y;
         return x["id"].AsInt() == y["id"].AsInt();
     }
     
