@@ -19,7 +19,7 @@ public class AssetTests
         Assert.Equal("p1", Engine.Find("App.Asset.LoadAsync test12/b").tag);
         for (int i = 0; i < 5; i++)
         {
-            // Five loads of one bundle at once; each reads the shared slot right after its own yield.
+            // Five loads of one bundle at once; each reads its own loader.
             var p = "p" + (i % 4 + 1);
             Assert.Equal(p, Engine.Find("_AssetSystemLoad s://AB/Windows/test12.ab/" + p + " " + i).tag);
         }

@@ -68,6 +68,11 @@ public class GameTests
         Engine.Click("BtnHome");
         Assert.True(App.UI.IsShowing("UILevel"));
         Assert.False(App.UI.IsShowing("UIStart"));
+        GameBase.SetScore(2);
+        Engine.Click("UILevel/BtnBack");
+        Engine.Click("BtnLevel");
+        Engine.Click("Level2");
+        Assert.Equal("3", Play.Game.Id);
     }
 
     [Fact]
@@ -241,6 +246,7 @@ public class GameTests
         Play.Close();
         int age = g.player.Age, money = g.player.Money;
         var duels = g.player.GetAppointsExcept().Select(a => a.round).ToList();
+        Harness.Relaunch();
         Harness.Relaunch();
         Engine.Click("BtnPlay");
         g = Play.Game;

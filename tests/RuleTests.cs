@@ -42,6 +42,9 @@ public class RuleTests
         p.AddPower(weak.Power - p.Power);
         Assert.Equal(1, p.Fight(weak));
         Assert.Equal(2, g.GetStat("lose"));
+        power = p.Power;
+        p.AddThing("1002", 1);
+        Assert.Equal(power + 30, p.Power);
     }
 
     [Fact]

@@ -92,6 +92,9 @@ public class SdkTests
     {
         var p = Play.Start().player;
         Engine.Click("tabs/3");
+        int before = p.GetThingCount("3001") + p.Money;
+        Common.EmitEvent("ads_clicked", AdsType.Video);
+        Assert.Equal(before, p.GetThingCount("3001") + p.Money);
         foreach (var row in new[] { "video", "inter" })
         {
             for (int left = 2; left >= -1; left--)
