@@ -10,6 +10,7 @@ public class JsonTests
     {
         public List<int> list = new List<int>();
         public Dictionary<string, int> dict = new Dictionary<string, int>();
+        public Dictionary<int, string> byId = new Dictionary<int, string>();
         public string name;
     }
 
@@ -43,10 +44,13 @@ public class JsonTests
         var bag = new Bag { name = "n" };
         bag.list.AddRange(new[] { 3, 4 });
         bag.dict["x"] = 5;
+        bag.byId[7] = "seven";
         var json = Serialization.ToJson(bag);
         var back = Serialization.FromJson<Bag>(json);
         Assert.Equal(new[] { 3, 4 }, back.list);
         Assert.Equal(5, back.dict["x"]);
+        Assert.Equal("seven", back.byId[7]);
+        Assert.Null(Serialization.FromJson<Bag>(Serialization.ToJson(new Bag())).name);
         var over = new Bag { name = "old" };
         Serialization.FromJsonOverwrite("{\"name\":\"new\"}", over);
         Assert.Equal("new", over.name);

@@ -54,6 +54,8 @@ namespace Framework
 
         private static object ToJsonObject(object obj)
         {
+            // A null member is written as JSON null.
+            if(obj == null) return null;
             Type t = obj.GetType();
             DataType dt = GetDataType(t);
             switch(dt)
@@ -156,9 +158,9 @@ namespace Framework
                             foreach(var kp in jo)
                             {
                                 object eo = FromJsonObject(kp.Value, vType);
-                                // Keys are stored as the JSON strings themselves, without
-                                // conversion to the dictionary's key type.
-                                dictionary[kp.Key] = eo;
+                                // JSON keys are converted to the dictionary's key type, e.g. "5"
+                                // back to int 5.
+                                dictionary[Convert.ChangeType(kp.Key, gType[0])] = eo;
                             }
                         }
                         return o;
