@@ -29,6 +29,8 @@ public class ConfigTests
         Engine.Wait(0.2f);
         Assert.True(config.Prepared);
         Assert.Equal("hidden", config.GetJson("secret", 1)["text"]);
+        Assert.Equal("hidden 中", config.DecryptString(config.EncryptString("hidden 中")));
+        Assert.Equal("hidden", Common.Bytes2String(config.Decrypt(config.EncryptFile("hidden"))));
         Assert.Empty(Harness.Errors);
     }
 }

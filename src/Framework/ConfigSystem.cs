@@ -72,18 +72,19 @@ namespace Framework
 			return !encoded ? d : crypt.Decrypt(d);
 		}
 
+		// The encrypted bytes travel as base64 text, so no byte is lost to text decoding.
 		public string EncryptString(string s)
 		{
-			return Common.Bytes2String(Encrypt(Common.String2Bytes(s)));
+			return CryptoUtility.ToBase64(Encrypt(Common.String2Bytes(s)));
 		}
 
 		public string DecryptString(string s)
 		{
-			return Common.Bytes2String(Decrypt(Common.String2Bytes(s)));
+			return Common.Bytes2String(Decrypt(CryptoUtility.FromBase64(s)));
 		}
 
 		// @returns
-		// s != null,  path != null: 从文件读取，加密后保存到文件
+		// s != null,  path != null: 加密字符串后保存到文件
 		// s != null,  path == null: 加密字符串返回
 		// s == null,  path != null: 从文件读取，加密后返回
 		// s == null,  path == null: 错误，加密字节为null
@@ -92,7 +93,7 @@ namespace Framework
 			byte[] d = null;
 			
 			// with string
-			if (s != null && s.Length == 0) {
+			if (s != null && s.Length > 0) {
 				d = Common.String2Bytes(s);
 			} else {
 				d = FileUtility.FileAllBytes(path);
