@@ -72,6 +72,9 @@ public class UITests
         Engine.Click("BtnConsole");
         Assert.Contains("collected line", Engine.Screen());
         object[] got = null;
+        EventDelegate once = null;
+        once = a => Common.OffEvent("debug_cmd", once);
+        Common.OnEvent("debug_cmd", once);
         Common.OnEvent("debug_cmd", a => got = a);
         Engine.Type("console/input", "give 5");
         Engine.Click("BtnCmd");

@@ -163,10 +163,10 @@ namespace Framework
         {
             if (events.ContainsKey(name))
             {
-                var list = events[name];
+                var list = new List<EventDelegate>(events[name]);
 
-                // Count is re-read each pass, so a handler that adds a callback to this event has
-                // it called in the same emit; removing one during the emit can skip the next.
+                // A copy is walked, so a callback added or removed during the emit does not change
+                // who is called this time.
                 for (var i = 0; i < list.Count; i++)
                 {
                     var ev = list[i];

@@ -45,12 +45,13 @@ namespace Framework
 
         /// <summary>
         /// Callbacks run right away in the order they were added. An unknown name does nothing.
+        /// A copy is walked, so a callback that removes itself does not skip the next one.
         /// </summary>
         public void EmitEvent(string name, params object[] args)
         {
             if (events.ContainsKey(name))
             {
-                List<EventDelegate> cbs = events[name];
+                List<EventDelegate> cbs = new List<EventDelegate>(events[name]);
                 for (int i = 0; i < cbs.Count; ++i)
                 {
                     EventDelegate cb = cbs[i];
