@@ -119,6 +119,10 @@ public class GameTests
         Assert.True(p.GetThingCount("3002") == items + 1 || p.Power > power);
         Play.Event("116");
         Assert.Equal(1, GameEventSystem.active.GetVar("festival"));
+        for (int i = 0; i < 10; i++)
+        {
+            Assert.Equal(new[] { 0, 1, 2 }, Common.RandomIndex(3, 3, new[] { 1, 1, 1 }).OrderBy(x => x));
+        }
     }
 
     [Fact]

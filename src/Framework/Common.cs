@@ -437,7 +437,10 @@ namespace Framework
                 }
                 else
                 {
-                    r = RandomWeight(weights, total);
+                    // Weighted over the values still in the live range, each by its own weight.
+                    int[] live = new int[rn];
+                    for(int k=0; k<rn; ++k) live[k] = weights[nums[k]];
+                    r = RandomWeight(live);
                 }
                 arr[i] = nums[r];
                 nums[r] = nums[rn-1];
