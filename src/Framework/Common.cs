@@ -306,6 +306,7 @@ namespace Framework
             screenShot.Apply();
             var path = FileUtility.persistentPath + file;
             File.WriteAllBytes(path, screenShot.EncodeToPNG());
+            UnityEngine.Object.Destroy(screenShot);
         }
 
         public static float AxisX
