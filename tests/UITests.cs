@@ -53,6 +53,17 @@ public class UITests
     }
 
     [Fact]
+    public void APreloadedViewIsKeptInTheCache()
+    {
+        Harness.Launch();
+        App.UI.PreloadPrefab("UIDialogMoney");
+        Engine.Wait(0.2f);
+        var cache = (System.Collections.Generic.Dictionary<string, GameObject>)typeof(AssetBasedSystem<GameObject>)
+            .GetField("loadedPrefabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(App.UI);
+        Assert.Same(App.UI.LoadPrefab("UIDialogMoney"), cache["UIDialogMoney"]);
+    }
+
+    [Fact]
     public void TipIsGoneAfterItsTween()
     {
         Harness.Launch();

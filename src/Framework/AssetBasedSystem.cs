@@ -90,16 +90,18 @@ namespace Framework
 			// 先置null，异步返回时可判断是否同步存在
 			asyncObject = null;
 
-			// On a cache miss this already does a blocking load. The async load below runs only
-			// when that also returns null.
-			T tempAsset = GetPrefab(name);
+			// Only the cache is read here; on a miss the asset is loaded async and cached.
+			T tempAsset = loadedPrefabs.ContainsKey(name) ? loadedPrefabs[name] : null;
 			if (tempAsset == null) {
 				yield return LoadPrefabAsync(name);
 
-				T asset = (T)asyncObject;
-				loadedPrefabs[name] = asset;
-				// The hook runs only for assets that went through the async load.
-				InitPreloadedPrefab(asset);
+				T asset = asyncObject as T;
+				// A missing asset or one that is not a T is not cached.
+				if (asset != null) {
+					loadedPrefabs[name] = asset;
+					// The hook runs only for assets that went through the async load.
+					InitPreloadedPrefab(asset);
+				}
 			} else {
 				asyncObject = tempAsset;
 			}
