@@ -127,6 +127,11 @@ public class SdkTests
     public void TheInterstitialNeedsMaxAdsScoreAndWaitsInterAdSec()
     {
         Play.Start();
+        Die(App.Data.maxAdsScore);
+        Assert.Equal(0, Interstitials());
+        BaseDataSystem.SetScore(App.Data.interAdMinLevel, App.Data.modes[0].name);
+        Engine.Click("UIResult/BtnReplay");
+        Play.Close();
         Die(0);
         Assert.Equal(0, Interstitials());
         Engine.Click("UIResult/BtnReplay");

@@ -25,8 +25,8 @@ namespace Framework
 			if(modes.Length > 0){
 				ModeConfig mode = modes[0];
 				int score = GetScore(mode.name);	
-				if(score >= interAdMinLevel){
-					allow = true;
+				if(score < interAdMinLevel){
+					allow = false;
 				}
 			}
 			if(allow){

@@ -64,14 +64,13 @@ namespace Framework
 
 		public override void ShowInterAd()
 		{
-			// show starts true, so the level check below cannot turn the ad off; only the score
-			// check can.
+			// No ad while the first mode's stored score is below interAdMinLevel.
 			var show = true;
 			if (modes.Length > 0)
 			{
-				if(GetScore(modes[0].name) >= interAdMinLevel)
+				if(GetScore(modes[0].name) < interAdMinLevel)
 				{
-					show = true;
+					show = false;
 				}
 			}
 
