@@ -34,12 +34,14 @@ namespace Framework {
             // IV give the same output. TransformFinalBlock also applies the padding.
             ICryptoTransform encryptor = Impl.CreateEncryptor();
             byte[] cipher = encryptor.TransformFinalBlock(data, 0, data.Length);
+            encryptor.Dispose();
             return cipher;
         }
 
         virtual public byte[] Decrypt(byte[] data) {
             ICryptoTransform decryptor = Impl.CreateDecryptor();
             byte[] plain = decryptor.TransformFinalBlock(data, 0, data.Length);
+            decryptor.Dispose();
             return plain;
         }
 

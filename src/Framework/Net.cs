@@ -130,10 +130,11 @@ namespace Framework
 
 		private void OnConnect()
 		{
-			// send all queued message packages
+			// send all queued message packages; one that fails stays queued for the next connect
 			while(queueSend.Count > 0){
-				byte[] bytes = queueSend.Dequeue();
-				netConnector.Send(bytes);
+				byte[] bytes = queueSend.Peek();
+				if(!netConnector.Send(bytes)) break;
+				queueSend.Dequeue();
 			}
 		}
 		

@@ -41,7 +41,7 @@ namespace Framework
 			// combine package
 			List<byte> list = NetPackingText.ByteList;
 			list.Clear();
-			list.AddRange(bytes);
+			list.AddRange(encodedBytes);
 			list.AddRange(lineFeed);
 			
 			return list.ToArray();

@@ -218,7 +218,7 @@ namespace Framework
         {
             // Parked objects are gathered under the container, and InitObject moves them back to
             // the scene root.
-            v.transform.SetParent(container);
+            v.transform.SetParent(Container);
             base.RemoveObject(v);
         }
 
