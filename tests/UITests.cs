@@ -53,6 +53,17 @@ public class UITests
     }
 
     [Fact]
+    public void APreloadedViewIsKeptInTheCache()
+    {
+        Harness.Launch();
+        App.UI.PreloadPrefab("UIDialogMoney");
+        Engine.Wait(0.2f);
+        var cache = (System.Collections.Generic.Dictionary<string, GameObject>)typeof(AssetBasedSystem<GameObject>)
+            .GetField("loadedPrefabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(App.UI);
+        Assert.Same(App.UI.LoadPrefab("UIDialogMoney"), cache["UIDialogMoney"]);
+    }
+
+    [Fact]
     public void TipIsGoneAfterItsTween()
     {
         Harness.Launch();
@@ -72,6 +83,9 @@ public class UITests
         Engine.Click("BtnConsole");
         Assert.Contains("collected line", Engine.Screen());
         object[] got = null;
+        EventDelegate once = null;
+        once = a => Common.OffEvent("debug_cmd", once);
+        Common.OnEvent("debug_cmd", once);
         Common.OnEvent("debug_cmd", a => got = a);
         Engine.Type("console/input", "give 5");
         Engine.Click("BtnCmd");

@@ -306,6 +306,7 @@ namespace Framework
             screenShot.Apply();
             var path = FileUtility.persistentPath + file;
             File.WriteAllBytes(path, screenShot.EncodeToPNG());
+            UnityEngine.Object.Destroy(screenShot);
         }
 
         public static float AxisX
@@ -437,7 +438,10 @@ namespace Framework
                 }
                 else
                 {
-                    r = RandomWeight(weights, total);
+                    // Weighted over the values still in the live range, each by its own weight.
+                    int[] live = new int[rn];
+                    for(int k=0; k<rn; ++k) live[k] = weights[nums[k]];
+                    r = RandomWeight(live);
                 }
                 arr[i] = nums[r];
                 nums[r] = nums[rn-1];
