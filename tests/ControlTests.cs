@@ -128,6 +128,20 @@ public class ControlTests
         // The exact down-left diagonal is a region boundary: it snaps too.
         Engine.Drag("fan", -40, -40);
         Assert.Equal(new Vector2(0, -1), axes[axes.Count - 2]);
+        // With the default zero dead zone a touch at the centre has no direction and moves nothing.
+        var fan = Engine.Find("fan");
+        fan.SetActive(false);
+        var still = Object.Instantiate(fan, role.parent).GetComponent<VirtualJoystick>();
+        still.buttonParam = "0";
+        still.gameObject.SetActive(true);
+        Engine.Wait(0.1f);
+        Engine.Click("fan(Clone)");
+        still.gameObject.SetActive(false);
         Assert.Empty(Harness.Errors);
+
+        // The cross takes its bar width and dead zone as fractions of the radius (0.4;0.2 of 50).
+        Engine.Click("BtnSwitch");
+        Engine.Drag("cross", 10, -40);
+        Assert.Equal(new Vector2(0, -1), axes[axes.Count - 2]);
     }
 }

@@ -184,7 +184,8 @@ namespace Framework
 		private void CheckButton(float x, float y) {
 			if (buttonMethod == JoystickTouchButtonMethod.Fan) {
 				//扇形判断方式
-				if (x * x + y * y >= minRadius2) {
+				// A touch at the origin has no region (-1), which a zero dead zone lets through.
+				if (x * x + y * y >= minRadius2 && (x != 0 || y != 0)) {
 					//有效的点击区域分类的进行判断
 					int r = AxisToRegion(x, y);
 					Vector2 v = buttonAxes[r];
@@ -280,13 +281,13 @@ namespace Framework
 				//根据参数设置宽高
 				string[] sa = buttonParam.Split(';');
 				if (sa.Length > 0) {
-					rectHalfSize = float.Parse(sa[0]);
+					rectHalfSize = float.Parse(sa[0]) * joystickRadius;
 				}
 				if (sa.Length > 1) {
 					float n = float.Parse(sa[1]);
-					// Unlike rectHalfSize, this value is squared but not scaled by joystickRadius,
-					// so it is in raw local units.
-					rectHalfInnerSize2 = n * n;
+					// Like rectHalfSize, a fraction of the radius: 0.2 with radius 50 gives a dead
+					// zone of 10, stored squared as 100.
+					rectHalfInnerSize2 = n * n * joystickRadius * joystickRadius;
 				}
 			}
 		}
