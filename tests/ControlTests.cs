@@ -34,6 +34,14 @@ public class ControlTests
         Engine.Click("btnRemove");
         Assert.Equal(3, list.ItemCount);
         Assert.Empty(Harness.Errors);
+
+        // A list whose content already holds a child not named by a type id adopts and removes it.
+        Object.Instantiate(list.Get(0).transform.Find("desc").gameObject, list.container).name = "header";
+        var copy = Object.Instantiate(list.gameObject).GetComponent<ListCtrl>();
+        Engine.Wait(0.1f);
+        copy.UpdateData(new List<object> { null });
+        Assert.Equal(1, copy.ItemCount);
+        Assert.Empty(Harness.Errors);
     }
 
     [Fact]

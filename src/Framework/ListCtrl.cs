@@ -340,7 +340,10 @@ namespace Framework
         }
 
         void DestroyItem(GameObject go) {
-            if (useItemCache) {
+            int type;
+            // Only items named by their type id can be reused by type; adopted children named
+            // otherwise are destroyed.
+            if (useItemCache && int.TryParse(go.name, out type)) {
                 PauseItem(go, true);
 
                 //then cache it
