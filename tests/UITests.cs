@@ -71,6 +71,11 @@ public class UITests
         Debug.Log("collected line");
         Engine.Click("BtnConsole");
         Assert.Contains("collected line", Engine.Screen());
+        // A line logged on a worker thread reaches the console on the main thread's next frame.
+        System.Threading.Tasks.Task.Run(() => Debug.Log("worker line")).Wait();
+        Assert.DoesNotContain("worker line", UIDebug.active.textLog.text);
+        Engine.Wait(0.1f);
+        Assert.Contains("worker line", Engine.Screen());
         object[] got = null;
         Common.OnEvent("debug_cmd", a => got = a);
         Engine.Type("console/input", "give 5");

@@ -146,32 +146,36 @@ namespace Framework
         }
 
         /// <summary>
-        /// This can run on any thread. Logs that arrive before any instance exists are colored
+        /// This can run on any thread, so the log is appended under a lock and the console is
+        /// updated on the main thread. Logs that arrive before any instance exists are colored
         /// black.
         /// </summary>
         static void OnLogMessageReceivedThreaded(string condition, string stackTrace, LogType type)
         {
             string color = active ? active.GetLogColor(type) : "black";
 
-            logString += FormatLog(condition, color);
-            // Only errors and exceptions get a stack trace, and it is cut to its first 5 lines.
-            if (type == LogType.Error || type == LogType.Exception)
+            lock (logTypeColors)
             {
-                string[] sa = stackTrace.Split('\n');
-                if (sa.Length > 5)
+                logString += FormatLog(condition, color);
+                // Only errors and exceptions get a stack trace, and it is cut to its first 5 lines.
+                if (type == LogType.Error || type == LogType.Exception)
                 {
-                    List<string> list = new List<string>(sa);
-                    list.RemoveRange(5, list.Count - 5);
-                    sa = list.ToArray();
+                    string[] sa = stackTrace.Split('\n');
+                    if (sa.Length > 5)
+                    {
+                        List<string> list = new List<string>(sa);
+                        list.RemoveRange(5, list.Count - 5);
+                        sa = list.ToArray();
+                    }
+
+                    string stacks = string.Join("\n", sa);
+
+                    logString += FormatLog(stacks, color);
                 }
-
-                string stacks = string.Join("\n", sa);
-
-                logString += FormatLog(stacks, color);
             }
 
             if (active)
-                active.UpdateLog();
+                Loom.QueueOnMainThread(delegate() { if (active) active.UpdateLog(); });
         }
 
         /// <summary>
