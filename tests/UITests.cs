@@ -63,6 +63,20 @@ public class UITests
     }
 
     [Fact]
+    public void AContainerLeavingALevelHeldByAnotherLeavesThatOneRegistered()
+    {
+        Harness.Launch();
+        var held = App.UI.GetContainer(UIShowLevel.Framework);
+        Object.Destroy(App.UI.AddContainer(UIShowLevel.Framework).gameObject);
+        Engine.Wait(0.1f);
+        Assert.Same(held, App.UI.GetContainer(UIShowLevel.Framework));
+        var other = App.UI.AddContainer(UIShowLevel.Framework);
+        App.UI.ChangeContainerLevel(other, 7);
+        Assert.Same(held, App.UI.GetContainer(UIShowLevel.Framework));
+        Assert.Same(other, App.UI.GetContainer(7));
+    }
+
+    [Fact]
     public void TypedDebugCommandReachesItsListener()
     {
         Harness.Launch();

@@ -44,7 +44,7 @@ namespace Framework
 				return renderMode;
 			}
 			set { //可以修改，请注意修改的时机
-				canvas.renderMode = value;
+				canvas.renderMode = renderMode = value;
 			}
 		}
 

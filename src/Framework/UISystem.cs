@@ -68,7 +68,9 @@ namespace Framework
             // only logs a warning.
             if (!uiContainers.ContainsKey(newLevel))
             {
-                uiContainers.Remove(c.Level);
+                // The old level's entry is dropped only when it is this container's own.
+                if (uiContainers.ContainsKey(c.Level) && uiContainers[c.Level] == c)
+                    uiContainers.Remove(c.Level);
                 c.Level = newLevel;
                 c.name = "UIContainer" + newLevel.ToString();
                 uiContainers[newLevel] = c;
@@ -83,9 +85,10 @@ namespace Framework
             if (c)
             {
                 int l = level;
-                // The check uses the container's current level, not the requested one. A container
-                // whose level is not registered yet is registered under the new level.
-                if (!uiContainers.ContainsKey(c.Level))
+                // A container whose level is not registered yet is registered under the new level
+                // when that level is free; a taken level is left to ChangeContainerLevel, which
+                // refuses it.
+                if (!uiContainers.ContainsKey(c.Level) && !uiContainers.ContainsKey(l))
                 {
                     c.Level = l;
                     c.name = "UIContainer" + l.ToString();
@@ -110,7 +113,7 @@ namespace Framework
 
         public void RemoveContainer(UIContainer c)
         {
-            if (c && uiContainers.ContainsKey(c.Level))
+            if (c && uiContainers.ContainsKey(c.Level) && uiContainers[c.Level] == c)
             {
                 uiContainers.Remove(c.Level);
             }
