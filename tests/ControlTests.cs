@@ -113,6 +113,17 @@ public class ControlTests
         Engine.Click("ButtonCtrl");
         Engine.Wait(1f);
         Assert.Equal(6, fired());
+
+        // Pressed, dragged off and released outside: no click, and nothing stays held.
+        button.checkClickTime = 0f;
+        button.activateWhenUp = true;
+        button.OnPointerDown(null);
+        button.OnPointerExit(null);
+        button.OnPointerUp(null);
+        Engine.Wait(0.1f);
+        Assert.False(button.Down);
+        Assert.False(UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetButton("Fire1"));
+        Assert.Equal(6, fired());
     }
 
     [Fact]

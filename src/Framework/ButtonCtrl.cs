@@ -100,8 +100,18 @@ namespace Framework
         }
 
         public virtual void OnPointerExit(UnityEngine.EventSystems.PointerEventData eventData) {
-            // Dragging off the button stops repeats and any pending delayed press.
+            // Dragging off the button stops repeats and any pending delayed press. No click
+            // follows a release outside, so a held press is let go here, without activating.
             OnBtnCancel();
+            if (down) {
+                down = false;
+                if (virtualButton.Length > 0) {
+                    CrossPlatformInputManager.SetButtonUp(virtualButton);
+                }
+                if (notifyUpDown) {
+                    ReflectionUtility.GetMemberValue(Window, "On" + name + "Up");
+                }
+            }
         }
 
         protected override void Enable(bool en) {
