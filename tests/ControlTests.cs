@@ -70,6 +70,12 @@ public class ControlTests
         Assert.Equal(1, pages.CurSel);
         Assert.Equal(new[] { 1 }, shown);
         Assert.Equal(0.5f, pages.scrollRect.normalizedPosition.x, 2);
+
+        // A page set on the first frame, before the total is measured, is kept.
+        var later = ((GameObject)Object.Instantiate(App.Asset.Load(Harness.Repo + "/tests/controls.ab", "pages"))).GetComponent<PageCtrl>();
+        later.SetCurPage(2, false);
+        Engine.Wait(0.1f);
+        Assert.Equal(2, later.CurSel);
     }
 
     [Fact]

@@ -85,6 +85,11 @@ namespace Framework
 
         public virtual void SetCurPage(int i, bool move = true) {
             Setup(); //if not awake, setup first
+            if (updateTotal) {
+                // The total is not measured yet, so UpdateTotalCo sets this page again after it.
+                pendingPage = i;
+                pendingMove = move;
+            }
 
             // Page index runs row by row from the top: with 3 columns and 2 rows, page 4 is x 1, y
             // 0, giving normalized (0.5, 0).
@@ -196,12 +201,18 @@ namespace Framework
 
 		bool setup;
 		bool updateTotal;
+		int pendingPage = -1;
+		bool pendingMove;
 
 		IEnumerator UpdateTotalCo() {
 			// Waits so the content rect layout has been computed before measuring.
 			yield return new WaitForEndOfFrame();
 			_UpdateTotal();
 			updateTotal = false;
+			if (pendingPage != -1) {
+				SetCurPage(pendingPage, pendingMove);
+				pendingPage = -1;
+			}
 		}
 
         //------------------
