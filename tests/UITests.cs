@@ -58,7 +58,11 @@ public class UITests
         Harness.Launch();
         Engine.Click("BtnRank");
         Assert.Contains("text: Not available yet.", Engine.Screen());
-        Engine.Wait(3.5f);
+        // It keeps rising after its first second.
+        var tip = Engine.Find("UIContainer2/UITip").transform;
+        Engine.Wait(1.5f);
+        Assert.True(tip.localPosition.y > 100f);
+        Engine.Wait(2f);
         Assert.DoesNotContain("Not available yet.", Engine.Screen());
     }
 

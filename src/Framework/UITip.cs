@@ -65,9 +65,9 @@ namespace Framework
 		string tip;
 
 		/// <summary>
-		/// Sequence, about 3 s in total: rise for 1 s while fading in, rise for 1 s, then rise for
-		/// 1 s while fading out, and destroy at the end. Unscaled time keeps it running while the
-		/// game is paused.
+		/// Sequence, about 3 s in total: rise 100 for 1 s while fading in, rise 100 for 1 s, then
+		/// rise 100 for 1 s while fading out, and destroy at the end. Unscaled time keeps it
+		/// running while the game is paused.
 		/// </summary>
 		public override void OnShow()
 		{
@@ -90,7 +90,7 @@ namespace Framework
             text.CrossFadeAlpha(1F, 1F, true);
             image.GetComponent<CanvasRenderer>().SetAlpha(0F);
             image.CrossFadeAlpha(1F, 1F, true);
-            var t = tt.DOLocalMoveY(100, 1F);
+            var t = tt.DOLocalMoveY(200F, 1F);
             seq.Append(t);
             t.OnComplete(() =>
             {
@@ -98,7 +98,7 @@ namespace Framework
                 image.CrossFadeAlpha(0F, 1F, true);
             });
 
-            t = transform.DOLocalMoveY(100F, 1F);
+            t = transform.DOLocalMoveY(300F, 1F);
             seq.Append(t);
 
             seq.SetUpdate(true);
