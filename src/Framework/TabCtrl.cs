@@ -175,9 +175,13 @@ namespace Framework
 				if (!li.Contains(initSel)) {
 					li.Add(initSel);
 				}
-				// Sets isOn, which raises the listener and EmitChange before the explicit emit
-				// loop below, so the initial index can be reported twice.
+				// Sets isOn, which raises the listener and EmitChange; the emit loop below then
+				// leaves the initial index out, unless its toggle was on already.
+				bool on = IsOn(initSel);
 				CurSel = initSel;
+				if (!on && IsOn(initSel)) {
+					li.Remove(initSel);
+				}
 			}
 			//发出回调
 			for (int j = 0; j < li.Count; j++) {
