@@ -34,6 +34,14 @@ public class ControlTests
         Engine.Click("btnRemove");
         Assert.Equal(3, list.ItemCount);
         Assert.Empty(Harness.Errors);
+
+        // A list whose content already holds a child not named by a type id adopts and removes it.
+        Object.Instantiate(list.Get(0).transform.Find("desc").gameObject, list.container).name = "header";
+        var copy = Object.Instantiate(list.gameObject).GetComponent<ListCtrl>();
+        Engine.Wait(0.1f);
+        copy.UpdateData(new List<object> { null });
+        Assert.Equal(1, copy.ItemCount);
+        Assert.Empty(Harness.Errors);
     }
 
     [Fact]
@@ -62,6 +70,12 @@ public class ControlTests
         Assert.Equal(1, pages.CurSel);
         Assert.Equal(new[] { 1 }, shown);
         Assert.Equal(0.5f, pages.scrollRect.normalizedPosition.x, 2);
+
+        // A page set on the first frame, before the total is measured, is kept.
+        var later = ((GameObject)Object.Instantiate(App.Asset.Load(Harness.Repo + "/tests/controls.ab", "pages"))).GetComponent<PageCtrl>();
+        later.SetCurPage(2, false);
+        Engine.Wait(0.1f);
+        Assert.Equal(2, later.CurSel);
     }
 
     [Fact]
@@ -105,6 +119,17 @@ public class ControlTests
         Engine.Click("ButtonCtrl");
         Engine.Wait(1f);
         Assert.Equal(6, fired());
+
+        // Pressed, dragged off and released outside: no click, and nothing stays held.
+        button.checkClickTime = 0f;
+        button.activateWhenUp = true;
+        button.OnPointerDown(null);
+        button.OnPointerExit(null);
+        button.OnPointerUp(null);
+        Engine.Wait(0.1f);
+        Assert.False(button.Down);
+        Assert.False(UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetButton("Fire1"));
+        Assert.Equal(6, fired());
     }
 
     [Fact]
@@ -128,6 +153,20 @@ public class ControlTests
         // The exact down-left diagonal is a region boundary: it snaps too.
         Engine.Drag("fan", -40, -40);
         Assert.Equal(new Vector2(0, -1), axes[axes.Count - 2]);
+        // With the default zero dead zone a touch at the centre has no direction and moves nothing.
+        var fan = Engine.Find("fan");
+        fan.SetActive(false);
+        var still = Object.Instantiate(fan, role.parent).GetComponent<VirtualJoystick>();
+        still.buttonParam = "0";
+        still.gameObject.SetActive(true);
+        Engine.Wait(0.1f);
+        Engine.Click("fan(Clone)");
+        still.gameObject.SetActive(false);
         Assert.Empty(Harness.Errors);
+
+        // The cross takes its bar width and dead zone as fractions of the radius (0.4;0.2 of 50).
+        Engine.Click("BtnSwitch");
+        Engine.Drag("cross", 10, -40);
+        Assert.Equal(new Vector2(0, -1), axes[axes.Count - 2]);
     }
 }

@@ -69,8 +69,26 @@ public class UITests
         Harness.Launch();
         Engine.Click("BtnRank");
         Assert.Contains("text: Not available yet.", Engine.Screen());
-        Engine.Wait(3.5f);
+        // It keeps rising after its first second.
+        var tip = Engine.Find("UIContainer2/UITip").transform;
+        Engine.Wait(1.5f);
+        Assert.True(tip.localPosition.y > 100f);
+        Engine.Wait(2f);
         Assert.DoesNotContain("Not available yet.", Engine.Screen());
+    }
+
+    [Fact]
+    public void AContainerLeavingALevelHeldByAnotherLeavesThatOneRegistered()
+    {
+        Harness.Launch();
+        var held = App.UI.GetContainer(UIShowLevel.Framework);
+        Object.Destroy(App.UI.AddContainer(UIShowLevel.Framework).gameObject);
+        Engine.Wait(0.1f);
+        Assert.Same(held, App.UI.GetContainer(UIShowLevel.Framework));
+        var other = App.UI.AddContainer(UIShowLevel.Framework);
+        App.UI.ChangeContainerLevel(other, 7);
+        Assert.Same(held, App.UI.GetContainer(UIShowLevel.Framework));
+        Assert.Same(other, App.UI.GetContainer(7));
     }
 
     [Fact]
@@ -82,6 +100,11 @@ public class UITests
         Debug.Log("collected line");
         Engine.Click("BtnConsole");
         Assert.Contains("collected line", Engine.Screen());
+        // A line logged on a worker thread reaches the console on the main thread's next frame.
+        System.Threading.Tasks.Task.Run(() => Debug.Log("worker line")).Wait();
+        Assert.DoesNotContain("worker line", UIDebug.active.textLog.text);
+        Engine.Wait(0.1f);
+        Assert.Contains("worker line", Engine.Screen());
         object[] got = null;
         EventDelegate once = null;
         once = a => Common.OffEvent("debug_cmd", once);
