@@ -101,7 +101,9 @@ public class UITests
         Engine.Click("BtnConsole");
         Assert.Contains("collected line", Engine.Screen());
         // A line logged on a worker thread reaches the console on the main thread's next frame.
-        System.Threading.Tasks.Task.Run(() => Debug.Log("worker line")).Wait();
+        var worker = new System.Threading.Thread(() => Debug.Log("worker line"));
+        worker.Start();
+        worker.Join();
         Assert.DoesNotContain("worker line", UIDebug.active.textLog.text);
         Engine.Wait(0.1f);
         Assert.Contains("worker line", Engine.Screen());
