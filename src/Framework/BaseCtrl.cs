@@ -15,13 +15,13 @@ namespace Framework
         {
             base.Init();
 
-			Common.OnEvent("common.change.lang", OnChangeLanguage);
+			Common.OnEvent(Common.eventChangeLanguage, OnChangeLanguage);
         }
 
         protected override void Remove()
         {
             base.Remove();
-            Common.OffEvent("common.change.lang", OnChangeLanguage);
+            Common.OffEvent(Common.eventChangeLanguage, OnChangeLanguage);
         }
 
 		protected virtual void OnChangeLanguage(object[] args) {
