@@ -89,8 +89,7 @@ namespace Framework
 
 			if (itemPrefabs!=null) {
 				for (int i = 0; i < itemPrefabs.Length; i++) {
-					GameObject o = itemPrefabs[i];
-					BaseCtrl.AddLayoutElement(o);
+					BaseCtrl.AddLayoutElement(itemPrefabs[i]);
 				}
 			}
 
@@ -129,10 +128,10 @@ namespace Framework
             if (item) {
                 Add(item, i);
             }
-            return item as GameObject;
+            return item;
 		}
 		
-		public new T Add<T>(int type = 0, int i = -1) where T : Component {
+		public T Add<T>(int type = 0, int i = -1) where T : Component {
 			GameObject go = Add(type, i);
 			if (go) {
 				return go.GetComponent<T>();
@@ -183,8 +182,7 @@ namespace Framework
             } else {
                 // Destroying from the end back keeps cached items ordered after used ones.
                 for (int idx = items.Count - 1; idx >= 0; idx--) {
-                    GameObject go = items[idx];
-                    DestroyItem(go);
+                    DestroyItem(items[idx]);
                 }
 				items.Clear();
 			}
@@ -294,7 +292,7 @@ namespace Framework
             if (prefab) {
                 // The clone is then moved under container, so cloning beside the prefab only sets
                 // its initial parent.
-                go = UnityEngine.Object.Instantiate(prefab, prefab.transform.parent) as GameObject;
+                go = UnityEngine.Object.Instantiate(prefab, prefab.transform.parent);
                 
                 go.transform.SetParent(container);
                 // The name stores the type id; AddItemCache and ListCtrlItem.ItemType parse it
@@ -358,8 +356,7 @@ namespace Framework
                 if (onItemReset != null) {
                     // Reset runs before the move to the end, while the sibling index is still the
                     // item's own.
-                    int i = GetItemIndex(go);
-                    onItemReset.Invoke(i, go);
+                    onItemReset.Invoke(GetItemIndex(go), go);
                 }
                 MonoBehaviour[] mbs = go.GetComponentsInChildren<MonoBehaviour>();
                 if (mbs != null) {
