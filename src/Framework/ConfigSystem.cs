@@ -167,20 +167,18 @@ namespace Framework
 
 		IEnumerator ParseJson<T>(string file)
 		{
-			BaseDownloader loader = App.Asset.LoadAsync(file);
-			yield return loader;
+			yield return App.Asset.LoadAsync(file);
 
 			LoadWWW www = (LoadWWW)App.Asset.LoadedLoader;
 			byte[] bytes = Decrypt(www.LoadedBytes);
 
 			string str = Common.Bytes2String(bytes);
-			tempData = (T)JSON.DeserializeObject<T>(str);
+			tempData = JSON.DeserializeObject<T>(str);
 		}
 
 		IEnumerator ParseJson(string file)
 		{
-			BaseDownloader loader = App.Asset.LoadAsync(file);
-			yield return loader;
+			yield return App.Asset.LoadAsync(file);
 
 			LoadWWW www = (LoadWWW)App.Asset.LoadedLoader;
 			byte[] bytes = Decrypt(www.LoadedBytes);
