@@ -92,8 +92,7 @@ namespace Framework
             // ColorToInt packs 0xRRGGBBAA. Shifting drops alpha, and the mask clears the sign bits
             // an arithmetic shift brings in when red is high, e.g. Color(1, 0.5, 0, 1) gives
             // "FF8000".
-            int i = (0xFFFFFF & (ColorToInt(c) >> 8));
-            return DecimalToHex(i);
+            return DecimalToHex(0xFFFFFF & (ColorToInt(c) >> 8));
         }
 
         public static int ColorToInt(Color c)
@@ -233,8 +232,8 @@ namespace Framework
             if(langs.Length > 0)
             {
                 // A saved choice takes priority over the device language.
-                int final = Record.Get("lang", -1);
-                if(final == -1)
+                int saved = Record.Get("lang", -1);
+                if(saved == -1)
                 {
                     appLanguage = langs[0];
                     SystemLanguage current = Application.systemLanguage;
@@ -253,7 +252,7 @@ namespace Framework
                 else
                 {
                     // The saved value is used even if it is not among the supported languages.
-                    appLanguage = (SystemLanguage)final;
+                    appLanguage = (SystemLanguage)saved;
                 }
             }
         }
@@ -353,12 +352,10 @@ namespace Framework
         {
             if(f.Length > 0)
             {
-                string[] c = f.Split(';');
-                foreach(string ss in c)
+                foreach(string record in f.Split(';'))
                 {
-                    if(ss.Length <= 0) continue;
-                    string[] s = ss.Split(sep);
-                    cb(s);
+                    if(record.Length <= 0) continue;
+                    cb(record.Split(sep));
                 }
             }
         }
@@ -385,14 +382,12 @@ namespace Framework
         {
             // True with chance v/total, e.g. v 30 gives 30 percent. A v of total or more is always
             // true, and a v of 0 or less never.
-            int a = UnityEngine.Random.Range(0, total);
-            return a < v;
+            return UnityEngine.Random.Range(0, total) < v;
         }
 
         public static bool RandomCheck(float v, float total = 100f)
         {
-            float a = UnityEngine.Random.Range(0f, total);
-            return a < v;
+            return UnityEngine.Random.Range(0f, total) < v;
         }
 
         #region 概率
