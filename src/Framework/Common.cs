@@ -403,7 +403,7 @@ namespace Framework
             // repeat. When need exceeds num the range refills, e.g. num 3 and need 5 repeats
             // values after the third pick.
             if(need == -1) need = num;
-            int[] arr = new int[need];
+            int[] picks = new int[need];
             int[] nums = new int[num];
             for(int i=0; i<num; ++i)
             {
@@ -417,33 +417,33 @@ namespace Framework
                     total += weights[i];
                 }
             }
-            int rn = num;
+            int liveCount = num;
             for(int i=0; i<need; ++i)
             {
-                if(rn <= 0)
+                if(liveCount <= 0)
                 {
-                    rn = num;
+                    liveCount = num;
                 }
                 int r = 0;
                 // Without weights, or with weights summing to 0, picks are uniform over the
                 // unpicked range.
                 if(total == 0)
                 {
-                    r = UnityEngine.Random.Range(0, rn);
+                    r = UnityEngine.Random.Range(0, liveCount);
                 }
                 else
                 {
                     // Weighted over the values still in the live range, each by its own weight.
-                    int[] live = new int[rn];
-                    for(int k=0; k<rn; ++k) live[k] = weights[nums[k]];
+                    int[] live = new int[liveCount];
+                    for(int k=0; k<liveCount; ++k) live[k] = weights[nums[k]];
                     r = RandomWeight(live);
                 }
-                arr[i] = nums[r];
-                nums[r] = nums[rn-1];
-                nums[rn-1] = arr[i];
-                rn--;
+                picks[i] = nums[r];
+                nums[r] = nums[liveCount-1];
+                nums[liveCount-1] = picks[i];
+                liveCount--;
             }
-            return arr;
+            return picks;
         }
 
         /// <summary>
