@@ -105,10 +105,7 @@ namespace Framework
 
             for (var i = 0; i < count; i++)
             {
-                var c = t.GetChild(i);
-                var ret = VisitTransform(c, cb);
-
-                if (!ret)
+                if (!VisitTransform(t.GetChild(i), cb))
                 {
                     return false;
                 }
@@ -157,8 +154,7 @@ namespace Framework
 
                 for (var i = 0; i < count; i++)
                 {
-                    var c = t.GetChild(i);
-                    ret[i] = c;
+                    ret[i] = t.GetChild(i);
                 }
             }
             else
@@ -180,8 +176,7 @@ namespace Framework
 
                 for (var i = 0; i < count; i++)
                 {
-                    var c = t.GetChild(i);
-                    ret[i] = c.gameObject;
+                    ret[i] = t.GetChild(i).gameObject;
                 }
             }
             else
@@ -247,11 +242,11 @@ namespace Framework
                 // first component whose object carries the name.
                 var children = t.GetComponentsInChildren<T>(true);
 
-                foreach (var i in children)
+                foreach (var child in children)
                 {
-                    if (i.name == name)
+                    if (child.name == name)
                     {
-                        ret = i;
+                        ret = child;
                         break;
                     }
                 }
@@ -322,8 +317,7 @@ namespace Framework
 
         public static Vector2 GetSize(this RectTransform t)
         {
-            var rect = GetRect(t);
-            return rect.size;
+            return GetRect(t).size;
         }
 
         public static void SetSize(this RectTransform t, Vector2 v)
