@@ -91,8 +91,8 @@ namespace Framework
 			asyncObject = null;
 
 			// Only the cache is read here; on a miss the asset is loaded async and cached.
-			T tempAsset = loadedPrefabs.ContainsKey(name) ? loadedPrefabs[name] : null;
-			if (tempAsset == null) {
+			T cached = loadedPrefabs.ContainsKey(name) ? loadedPrefabs[name] : null;
+			if (cached == null) {
 				yield return LoadPrefabAsync(name);
 
 				T asset = asyncObject as T;
@@ -103,7 +103,7 @@ namespace Framework
 					InitPreloadedPrefab(asset);
 				}
 			} else {
-				asyncObject = tempAsset;
+				asyncObject = cached;
 			}
 		}
 
@@ -119,12 +119,10 @@ namespace Framework
 
 		protected IEnumerator PreloadPrefabs()
 		{
-			string tempName;
 			// Count is read on every pass, so names queued while loading are still processed
 			// before the Clear.
 			for (int i = 0; i < preloadQueueInit.Count; ++i) {
-				tempName = preloadQueueInit[i];
-				yield return GetPrefabAsync(tempName);
+				yield return GetPrefabAsync(preloadQueueInit[i]);
 			}
 
 			preloadQueueInit.Clear();
