@@ -85,7 +85,7 @@ namespace Framework
         protected virtual void OnMsg(params object[]args)
         {
             string msgId = (string)args [0];
-            object msg = args.Length > 1 ? args [1] : (object)null;
+            object msg = args.Length > 1 ? args [1] : null;
             print ("net msg:" + msgId + ", " + msg);
             EmitEvent (msgId,msg);
             Common.EmitEvent (NetEvent.Msg,msgId,msg);
