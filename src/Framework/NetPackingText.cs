@@ -54,7 +54,7 @@ namespace Framework
 			buffer.Push(data);
 			
 			int i = 0;
-			byte[] t;
+			byte[] package;
 			List<byte[]> list = null;
 			while(true){
 				i = buffer.IndexOf(lineFeed);
@@ -69,13 +69,13 @@ namespace Framework
 						continue;
 					}
 					// shift bytes and save complete message package
-					t = buffer.Shift(i);
+					package = buffer.Shift(i);
 					buffer.Shift(lineFeed.Length);
 					// read all complete messages then parse
 					if(list == null){
 						list = new List<byte[]>();
 					}
-					list.Add(t);
+					list.Add(package);
 				}
 			}
 			
