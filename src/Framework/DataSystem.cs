@@ -108,11 +108,11 @@ namespace Framework
 			set { Record.Set("guide", value); }
 		}
 
-		public void Guide(int s)
+		public void Guide(int step)
 		{
-			if (s == GuideStep)
+			if (step == GuideStep)
 			{
-				if (s == 0)
+				if (step == 0)
 				{
 					var c = App.UI.GetContainer(UIShowLevel.Front1);
 				}
@@ -190,17 +190,17 @@ namespace Framework
 			GuideStep++;
 		}
 
-		public void Guide2(int s)
+		public void Guide2(int step)
 		{
 			// Only the step the player is currently on opens its screen, so repeated calls for a
 			// past step do nothing.
-			if (s == GuideStep)
+			if (step == GuideStep)
 			{
-				if (s == 0)
+				if (step == 0)
 				{
 					var c = App.UI.GetContainer(UIShowLevel.Front1);
 					App.UI.Show("UIDialogUserEdit", c.gameObject);
-				}else if(s == 1)
+				}else if(step == UserGuideType.Guide1)
 				{
 					App.UI.Show ("UIGuide", (GameObject)null);
 				}
