@@ -43,8 +43,7 @@ namespace Framework {
                 // When the screen would crop the design, switch to ShowAll so the whole design
                 // stays visible.
                 if (adaptSmallerScreen) {
-                    bool smaller = Utility2d.IsScreenSmallerThanDesign(policy);
-                    if (smaller) {
+                    if (Utility2d.IsScreenSmallerThanDesign(policy)) {
                         policy = ResolutionPolicy.ShowAll;
                     }
                 }
