@@ -12,29 +12,29 @@ namespace Framework
 
         public string GetPath(Transform t)
         {
-            var queue = new List<string>();
+            var names = new List<string>();
 
             // Gathers names from t up to the root, then joins them root first with "/".
             for (; t; t = t.parent)
             {
-                queue.Add(t.name);
+                names.Add(t.name);
             }
 
-            var str = string.Empty;
+            var path = string.Empty;
 
-            for (var i = queue.Count - 1; i >= 0; i--)
+            for (var i = names.Count - 1; i >= 0; i--)
             {
-                if (str.Length == 0)
+                if (path.Length == 0)
                 {
-                    str = queue[i];
+                    path = names[i];
                 }
                 else
                 {
-                    str = str + "/" + queue[i];
+                    path = path + "/" + names[i];
                 }
             }
 
-            return str;
+            return path;
         }
     }
 }
