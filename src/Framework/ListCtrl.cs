@@ -312,13 +312,13 @@ namespace Framework
                 if (caches.Count > 0) {
                     // Takes the last cached item of this type and drops the empty list so the
                     // dictionary holds only non-empty lists.
-                    GameObject o = caches[caches.Count - 1];
+                    GameObject item = caches[caches.Count - 1];
                     caches.RemoveAt(caches.Count - 1);
                     if (caches.Count == 0) {
                         itemCaches.Remove(type);
                     }
-                    PauseItem(o, false);
-                    return o;
+                    PauseItem(item, false);
+                    return item;
                 }
             }
             return null;
