@@ -466,16 +466,16 @@ namespace Framework
             // never tested, so what remains goes to the last index, e.g. weights {1,3,6} give 0
             // for r 0, 1 for r 1 to 3, and 2 for r 4 to 9. Zero weights are skipped.
             int r = UnityEngine.Random.Range(0, total);
-            int t = 0;
+            int start = 0;
             for(int i=1; i<weights.Length; ++i)
             {
                 int w = weights[i-1];
                 if(w == 0) continue;
-                if(r >= t && r < t + w)
+                if(r >= start && r < start + w)
                 {
                     return i-1;
                 }
-                t += w;
+                start += w;
             }
             return weights.Length-1;
         }
