@@ -88,8 +88,7 @@ namespace Framework
         {
             if(v is IObjectPoolEntity)
             {
-                IObjectPoolEntity o = (IObjectPoolEntity)(object)v;
-                return o;
+                return (IObjectPoolEntity)v;
             }
             return null;
         }
@@ -195,8 +194,7 @@ namespace Framework
         public override GameObject CreateObject(string k)
         {
             GameObject orig =  GetPrefab(k);
-            GameObject go = (GameObject)GameObject.Instantiate(orig);
-            return go;
+            return GameObject.Instantiate(orig);
         }
 
         protected override IObjectPoolEntity GetObjectEntity(GameObject v)
