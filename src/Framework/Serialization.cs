@@ -189,21 +189,19 @@ namespace Framework
 
         public static string ToJson(object obj)
         {
-            object jo = ToJsonObject(obj);
-            return jo.ToString();
+            return ToJsonObject(obj).ToString();
         }
 
         public static object FromJson(string json, Type type)
         {
             // The top level of the text must be a JSON object.
-            JsonObject jo = (JsonObject)JSON.DeserializeObject<JsonObject>(json);
+            JsonObject jo = JSON.DeserializeObject<JsonObject>(json);
             return FromJsonObject(jo, type);
         }
 
         public static T FromJson<T>(string json)
         {
-            var result = FromJson(json, typeof(T));
-            return (T)result;
+            return (T)FromJson(json, typeof(T));
         }
 
         /// <summary>
