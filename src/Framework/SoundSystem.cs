@@ -102,7 +102,7 @@ namespace Framework
             AudioSource src = GetAudioSource(prefix);
             if (!src)
             {
-                GameObject go = GameObject.Instantiate(prefabAudioSource) as GameObject;
+                GameObject go = GameObject.Instantiate(prefabAudioSource);
                 src = go.GetComponent<AudioSource>();
                 destroyIt = true;
                 playingSounds.Add(src);
@@ -185,7 +185,7 @@ namespace Framework
         /// </summary>
         public void Stop(string category)
         {
-            AudioSource[] all = GameObject.FindObjectsOfType<AudioSource>() as AudioSource[];
+            AudioSource[] all = GameObject.FindObjectsOfType<AudioSource>();
             foreach (AudioSource src in all)
             {
                 if (src.name.EndsWith(category))
@@ -215,7 +215,7 @@ namespace Framework
 
         public void Pause()
         {
-            SoundPlayer[] all = GameObject.FindObjectsOfType<SoundPlayer>() as SoundPlayer[];
+            SoundPlayer[] all = GameObject.FindObjectsOfType<SoundPlayer>();
             foreach (SoundPlayer player in all)
             {
                 player.Pause();
@@ -224,7 +224,7 @@ namespace Framework
 
         public void Resume()
         {
-            SoundPlayer[] all = GameObject.FindObjectsOfType<SoundPlayer>() as SoundPlayer[];
+            SoundPlayer[] all = GameObject.FindObjectsOfType<SoundPlayer>();
             foreach (SoundPlayer player in all)
             {
                 player.Resume();
@@ -239,7 +239,7 @@ namespace Framework
         {
             if (prefix!=null)
             {
-                AudioSource[] all = GameObject.FindObjectsOfType<AudioSource>() as AudioSource[];
+                AudioSource[] all = GameObject.FindObjectsOfType<AudioSource>();
                 foreach (AudioSource src in all)
                 {
                     if (src.name.StartsWith(prefix))
