@@ -110,9 +110,8 @@ namespace Framework
 
             // The suffix is appended only once, so a reused source does not keep growing its name.
             // A source named "bgm" and played as music becomes "bgmm".
-            string suffix = category;
-            if (!src.name.EndsWith(suffix))
-                src.name += suffix;
+            if (!src.name.EndsWith(category))
+                src.name += category;
 
 			src.clip = clip;
             SoundPlayer player = src.gameObject.GetAddComponent<SoundPlayer>();
