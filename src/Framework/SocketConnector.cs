@@ -79,7 +79,7 @@ namespace Framework
             }
             catch (SocketException e)
             {
-                if (e.NativeErrorCode.Equals(10035))
+                if (e.NativeErrorCode.Equals((int)SocketError.WouldBlock))
                 {
                     Close("Send error: socket send buffer is full.");
                     return false;
@@ -119,7 +119,7 @@ namespace Framework
                     }
                     catch (SocketException e)
                     {
-                        if (e.NativeErrorCode.Equals(10035)) { }
+                        if (e.NativeErrorCode.Equals((int)SocketError.WouldBlock)) { }
                         else { Close("Update Receive error: " + e.Message); }
                     }
                     catch (Exception e)
