@@ -62,8 +62,7 @@ namespace Framework
 			this.args = args;
 			// The format string is looked up by id each call, so calling again with the same args
 			// after a language switch gives translated text.
-			string s = string.Format(Common.String(formatId), args);
-			t.text = s;
+			t.text = string.Format(Common.String(formatId), args);
 		}
 		/// <summary>
 		/// 带参数的API设置文本，id为数字时用这个方法
