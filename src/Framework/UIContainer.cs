@@ -147,9 +147,8 @@ namespace Framework
 		/// 隐藏所有UI
 		/// </summary>
 		public void HideAll() {
-            int num = transform.childCount;
             // Walks backwards in case hiding a window changes the child list.
-            for (int i = num - 1; i >= 0; i--) {
+            for (int i = transform.childCount - 1; i >= 0; i--) {
                 Transform t = transform.GetChild(i);
                 UIWindow w = t.GetComponent<UIWindow>();
                 if (w) {
