@@ -55,7 +55,7 @@ namespace Framework
 		public static UIDialog CreateDialog(UIShowLevel level = UIShowLevel.Default)
 		{
             int id = instanceCount++;
-            UIContainer container = App.UI.GetContainer((int)level);
+            UIContainer container = App.UI.GetContainer(level);
 
             UIWindow window = App.UI.Show("UIDialog", container.gameObject, "UIDialog" + id.ToString());
             window.closeWhenHide = true;

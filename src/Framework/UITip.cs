@@ -25,7 +25,7 @@ namespace Framework
 
             instanceCount++;
 
-            UIContainer container = App.UI.GetContainer((int)level);
+            UIContainer container = App.UI.GetContainer(level);
 
             GameObject go = Common.PoolCreate("UITip");
             go.transform.SetParent(container.transform, false);
