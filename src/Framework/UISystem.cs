@@ -55,8 +55,7 @@ namespace Framework
             GameObject container = Instantiate(containerPrefab);
             UIContainer.currentContainerLevel = 0;
             container.transform.SetAsLastSibling();
-            UIContainer ui_c = container.GetComponent<UIContainer>();
-            return ui_c;
+            return container.GetComponent<UIContainer>();
         }
         public UIContainer AddContainer(UIShowLevel level = UIShowLevel.Default)
         {
@@ -502,8 +501,7 @@ namespace Framework
 
         private void InitResolution()
         {
-            GameObject uicPrefab = containerPrefab;
-            UIContainer c = uicPrefab.GetComponent<UIContainer>();
+            UIContainer c = containerPrefab.GetComponent<UIContainer>();
             if (c)
             {
                 // Resolution is set on the prefab's component, before any container is
