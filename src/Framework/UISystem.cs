@@ -83,19 +83,18 @@ namespace Framework
         {
             if (c)
             {
-                int l = level;
                 // A container whose level is not registered yet is registered under the new level
                 // when that level is free; a taken level is left to ChangeContainerLevel, which
                 // refuses it.
-                if (!uiContainers.ContainsKey(c.Level) && !uiContainers.ContainsKey(l))
+                if (!uiContainers.ContainsKey(c.Level) && !uiContainers.ContainsKey(level))
                 {
-                    c.Level = l;
-                    c.name = "UIContainer" + l.ToString();
-                    uiContainers[l] = c;
+                    c.Level = level;
+                    c.name = "UIContainer" + level.ToString();
+                    uiContainers[level] = c;
                 }
-                else if (c.Level != l)
+                else if (c.Level != level)
                 {
-                    ChangeContainerLevel(c, l);
+                    ChangeContainerLevel(c, level);
                 }
                 // Input needs an EventSystem in the scene, so one is created when the first
                 // container arrives without one.
