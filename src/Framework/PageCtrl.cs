@@ -125,8 +125,7 @@ namespace Framework
 			// Reverses SetCurPage: with 3 columns, 2 rows and target (0.5, 0), the result is 1 +
 			// 1*3 = 4.
 			int curY = pageSize.y == 0 ? 0 : TotalPageY - 1 - Mathf.RoundToInt(targetNormalizedPosition.y*(TotalPageY-1));
-            int cur = curX + curY * TotalPageX;
-			return cur;
+            return curX + curY * TotalPageX;
 		}
 
         //move to nearest page, use sensitivity to find the new page
