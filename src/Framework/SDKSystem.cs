@@ -59,9 +59,7 @@ namespace Framework
 
         public static string GetUrlApp()
         {
-            string url = string.Empty;
-            url = "http://apps.example/app/detail?id=" + Application.bundleIdentifier;
-            return url;
+            return "http://apps.example/app/detail?id=" + Application.bundleIdentifier;
         }        
 
         public static void ShowGame2 () {
@@ -74,8 +72,7 @@ namespace Framework
         
         public static void ShowComment()
         {
-            string url = string.Empty;
-            url = "http://apps.example/app/detail?id=" + Application.bundleIdentifier + "&comment=1";
+            string url = "http://apps.example/app/detail?id=" + Application.bundleIdentifier + "&comment=1";
             Application.OpenURL (url);
         }
         
