@@ -62,7 +62,7 @@ namespace Framework
             return window as UIDialog;
 		}
 
-        public static UIDialog ShowDialog(string content, string title = "", string neg = null, VoidDelegate cbNeg = null, string net = null, VoidDelegate cbNet = null, string pos = null, VoidDelegate cbPos = null, UIShowLevel level = UIShowLevel.Default)
+        public static UIDialog ShowDialog(string content, string title = "", string neg = null, VoidDelegate cbNeg = null, string neu = null, VoidDelegate cbNeu = null, string pos = null, VoidDelegate cbPos = null, UIShowLevel level = UIShowLevel.Default)
 		{
 			UIDialog dialog = CreateDialog(level);
 			dialog.Content = content;
@@ -73,8 +73,8 @@ namespace Framework
 			if (neg != null)
                 dialog.SetNegativeButton(neg, cbNeg);
 
-            if (net != null)
-                dialog.SetNeutralButton(net, cbNet);
+            if (neu != null)
+                dialog.SetNeutralButton(neu, cbNeu);
 
             if (pos != null)
                 dialog.SetPositiveButton(pos, cbPos);
@@ -86,7 +86,7 @@ namespace Framework
         /// For the int ids, a negative value hides that button, 0 shows it with its default label,
         /// and a positive value is a string id. The title is used only when it is greater than 0.
         /// </summary>
-        public static UIDialog ShowDialog(int content, int title=-1, int neg = -1, VoidDelegate cbNeg = null, int net = -1, VoidDelegate cbNet = null, int pos = -1, VoidDelegate cbPos = null, UIShowLevel level = UIShowLevel.Default)
+        public static UIDialog ShowDialog(int content, int title=-1, int neg = -1, VoidDelegate cbNeg = null, int neu = -1, VoidDelegate cbNeu = null, int pos = -1, VoidDelegate cbPos = null, UIShowLevel level = UIShowLevel.Default)
         {
             UIDialog dialog = CreateDialog(level);
             dialog.Content = Common.String(content);
@@ -96,8 +96,8 @@ namespace Framework
             if (neg >= 0)
                 dialog.SetNegativeButton(neg!=0?Common.String(neg):null, cbNeg);
 
-            if (net >= 0)
-                dialog.SetNeutralButton(net != 0 ? Common.String(net) : null, cbNet);
+            if (neu >= 0)
+                dialog.SetNeutralButton(neu != 0 ? Common.String(neu) : null, cbNeu);
 
             if (pos >= 0)
                 dialog.SetPositiveButton(pos!=0?Common.String(pos):null, cbPos);
@@ -119,14 +119,14 @@ namespace Framework
             return ShowDialog(content, title, neg,  cbNeg, null, null,pos,  cbPos, level);
         }
 
-        public static UIDialog ShowDialog1(int content, int title = -1, int net = 0, VoidDelegate cbNet = null, UIShowLevel level = UIShowLevel.Default)
+        public static UIDialog ShowDialog1(int content, int title = -1, int neu = 0, VoidDelegate cbNeu = null, UIShowLevel level = UIShowLevel.Default)
         {
-            return ShowDialog(content, title, -1, null, net,  cbNet, -1, null, level);
+            return ShowDialog(content, title, -1, null, neu,  cbNeu, -1, null, level);
         }
 
-        public static UIDialog ShowDialog1(string content, string title=null, string net="", VoidDelegate cbNet=null, UIShowLevel level = UIShowLevel.Default)
+        public static UIDialog ShowDialog1(string content, string title=null, string neu="", VoidDelegate cbNeu=null, UIShowLevel level = UIShowLevel.Default)
         {
-            return ShowDialog(content, title, null, null, net, cbNet, null, null, level);
+            return ShowDialog(content, title, null, null, neu, cbNeu, null, null, level);
         }
 
 		/// <summary>
