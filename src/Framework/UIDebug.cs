@@ -106,13 +106,13 @@ namespace Framework
         /// </summary>
         public void OnBtnCmd()
         {
-            string text = inputCmd.text;
-            if (text.Length > 0)
+            string cmd = inputCmd.text;
+            if (cmd.Length > 0)
             {
-                print("cmd:" + text);
+                print("cmd:" + cmd);
                 try
                 {
-                    string[] args = text.Split(' ');
+                    string[] args = cmd.Split(' ');
                     Common.EmitEvent("debug_cmd", args);
                 }
                 catch (System.Exception e)
