@@ -190,8 +190,7 @@ namespace Framework
                 var e = createdWindows.GetEnumerator();
                 while (e.MoveNext())
                 {
-                    var p = e.Current;
-                    UIWindow w = p.Value;
+                    UIWindow w = e.Current.Value;
                     if (w is T)
                     {
                         return (T)w;
@@ -232,7 +231,6 @@ namespace Framework
             GameObject prefab = GetPrefab(prefabName);
             if (prefab)
             {
-                GameObject go = null;
                 // Prefabs carrying their own Canvas stay at the root. Others go under the level 0
                 // container so they render inside a canvas.
                 if (parent == null && !prefab.GetComponent<Canvas>())
@@ -240,7 +238,7 @@ namespace Framework
                     parent = GetContainer(0).gameObject;
                 }
 
-                go = Instantiate(prefab);
+                GameObject go = Instantiate(prefab);
                 if (parent)
                 {
                     go.transform.SetParent(parent.transform, false);
