@@ -69,14 +69,13 @@ namespace Framework
 		/// </summary>
 		public System.Collections.Generic.List<int> ActiveIndex {
 			get {
-				System.Collections.Generic.List<Toggle> lT = ActiveToggles;
-				System.Collections.Generic.List<int> lI = new System.Collections.Generic.List<int>();
-				foreach (Toggle t in lT) {
+				System.Collections.Generic.List<int> indexes = new System.Collections.Generic.List<int>();
+				foreach (Toggle t in ActiveToggles) {
 					// Reports sibling order under the parent, which matches the toggles array
 					// index only when every toggle is a direct sibling in that order.
-					lI.Add(t.transform.GetSiblingIndex());
+					indexes.Add(t.transform.GetSiblingIndex());
 				}
-				return lI;
+				return indexes;
 			}
 		}
 		/// <summary>
