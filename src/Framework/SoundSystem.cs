@@ -102,7 +102,7 @@ namespace Framework
             AudioSource src = GetAudioSource(prefix);
             if (!src)
             {
-                GameObject go = GameObject.Instantiate(prefabAudioSource) as GameObject;
+                GameObject go = GameObject.Instantiate(prefabAudioSource);
                 src = go.GetComponent<AudioSource>();
                 destroyIt = true;
                 playingSounds.Add(src);
@@ -110,9 +110,8 @@ namespace Framework
 
             // The suffix is appended only once, so a reused source does not keep growing its name.
             // A source named "bgm" and played as music becomes "bgmm".
-            string suffix = category;
-            if (!src.name.EndsWith(suffix))
-                src.name += suffix;
+            if (!src.name.EndsWith(category))
+                src.name += category;
 
 			src.clip = clip;
             SoundPlayer player = src.gameObject.GetAddComponent<SoundPlayer>();
@@ -185,7 +184,7 @@ namespace Framework
         /// </summary>
         public void Stop(string category)
         {
-            AudioSource[] all = GameObject.FindObjectsOfType<AudioSource>() as AudioSource[];
+            AudioSource[] all = GameObject.FindObjectsOfType<AudioSource>();
             foreach (AudioSource src in all)
             {
                 if (src.name.EndsWith(category))
@@ -215,7 +214,7 @@ namespace Framework
 
         public void Pause()
         {
-            SoundPlayer[] all = GameObject.FindObjectsOfType<SoundPlayer>() as SoundPlayer[];
+            SoundPlayer[] all = GameObject.FindObjectsOfType<SoundPlayer>();
             foreach (SoundPlayer player in all)
             {
                 player.Pause();
@@ -224,7 +223,7 @@ namespace Framework
 
         public void Resume()
         {
-            SoundPlayer[] all = GameObject.FindObjectsOfType<SoundPlayer>() as SoundPlayer[];
+            SoundPlayer[] all = GameObject.FindObjectsOfType<SoundPlayer>();
             foreach (SoundPlayer player in all)
             {
                 player.Resume();
@@ -239,7 +238,7 @@ namespace Framework
         {
             if (prefix!=null)
             {
-                AudioSource[] all = GameObject.FindObjectsOfType<AudioSource>() as AudioSource[];
+                AudioSource[] all = GameObject.FindObjectsOfType<AudioSource>();
                 foreach (AudioSource src in all)
                 {
                     if (src.name.StartsWith(prefix))

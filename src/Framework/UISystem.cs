@@ -55,8 +55,7 @@ namespace Framework
             GameObject container = Instantiate(containerPrefab);
             UIContainer.currentContainerLevel = 0;
             container.transform.SetAsLastSibling();
-            UIContainer ui_c = container.GetComponent<UIContainer>();
-            return ui_c;
+            return container.GetComponent<UIContainer>();
         }
         public UIContainer AddContainer(UIShowLevel level = UIShowLevel.Default)
         {
@@ -84,19 +83,18 @@ namespace Framework
         {
             if (c)
             {
-                int l = level;
                 // A container whose level is not registered yet is registered under the new level
                 // when that level is free; a taken level is left to ChangeContainerLevel, which
                 // refuses it.
-                if (!uiContainers.ContainsKey(c.Level) && !uiContainers.ContainsKey(l))
+                if (!uiContainers.ContainsKey(c.Level) && !uiContainers.ContainsKey(level))
                 {
-                    c.Level = l;
-                    c.name = "UIContainer" + l.ToString();
-                    uiContainers[l] = c;
+                    c.Level = level;
+                    c.name = "UIContainer" + level.ToString();
+                    uiContainers[level] = c;
                 }
-                else if (c.Level != l)
+                else if (c.Level != level)
                 {
-                    ChangeContainerLevel(c, l);
+                    ChangeContainerLevel(c, level);
                 }
                 // Input needs an EventSystem in the scene, so one is created when the first
                 // container arrives without one.
@@ -192,8 +190,7 @@ namespace Framework
                 var e = createdWindows.GetEnumerator();
                 while (e.MoveNext())
                 {
-                    var p = e.Current;
-                    UIWindow w = p.Value;
+                    UIWindow w = e.Current.Value;
                     if (w is T)
                     {
                         return (T)w;
@@ -234,7 +231,6 @@ namespace Framework
             GameObject prefab = GetPrefab(prefabName);
             if (prefab)
             {
-                GameObject go = null;
                 // Prefabs carrying their own Canvas stay at the root. Others go under the level 0
                 // container so they render inside a canvas.
                 if (parent == null && !prefab.GetComponent<Canvas>())
@@ -242,7 +238,7 @@ namespace Framework
                     parent = GetContainer(0).gameObject;
                 }
 
-                go = Instantiate(prefab);
+                GameObject go = Instantiate(prefab);
                 if (parent)
                 {
                     go.transform.SetParent(parent.transform, false);
@@ -502,8 +498,7 @@ namespace Framework
 
         private void InitResolution()
         {
-            GameObject uicPrefab = containerPrefab;
-            UIContainer c = uicPrefab.GetComponent<UIContainer>();
+            UIContainer c = containerPrefab.GetComponent<UIContainer>();
             if (c)
             {
                 // Resolution is set on the prefab's component, before any container is
