@@ -8,11 +8,11 @@ using Framework;
 /// </summary>
 public class Role: BaseObject
 {
+	public enum SexType {Male=0, Female=1};
 	/// <summary>
 	/// Power accumulates from PowerInit, item bonuses and powerChange. Use Power or UpdatePower to
 	/// read it, because this field holds only the cached result.
 	/// </summary>
-	public enum SexType {Male=0, Female=1};
 	public int power; // 权利
 	public int age; // 年龄
 	public int life; // 命
