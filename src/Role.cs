@@ -40,11 +40,11 @@ public class Role: BaseObject
 	/// </summary>
 	override public string Serialize(JsonObject d = null)
 	{
-		bool tag = false;
+		bool returnString = false;
 		if (d == null)
 		{
 			d = new JsonObject();
-			tag = true;
+			returnString = true;
 		}
 		base.Serialize(d);
 
@@ -77,7 +77,7 @@ public class Role: BaseObject
 		d["roundAppointValue"] = roundAppointValue;
 		d["appiontValue"] = appiontValue;
 
-		if (tag)
+		if (returnString)
 		{
 			return d.ToString();
 		}
