@@ -20,7 +20,7 @@ public class UIDialogBuy : UIDialog
     private int num = 0;
     private string buyThingId;
 
-    public int Price { get { return (int)(data["price"].AsInt() * 2.0f); } }
+    public int Price { get { return (int)(data["price"].AsInt() * Thing.moneyRatio); } }
     /// <summary>
     /// If the player has less money than one unit costs, the amount can only be zero.
     /// </summary>
