@@ -104,7 +104,7 @@ public class GameEventSystem : GameSystem
 			switch (name.Substring(0, 1))
 			{
 				case "m":
-					thingId = "5001";
+					thingId = Thing.moneyId;
 					break;
 				case "r": // 关系值
 					var roleId = name.Substring(1);

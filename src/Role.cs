@@ -471,12 +471,12 @@ public class Role: BaseObject
 	{
 		get
 		{
-			return GetThingCount("5001");
+			return GetThingCount(Thing.moneyId);
 		}
 		set
 		{
 			// Creates the entry or adds one to it, then overwrites the count with the exact value.
-			var ret = AddThing("5001");
+			var ret = AddThing(Thing.moneyId);
 			ret.count = value;
 			Common.EmitEvent("role_set_thing", this, ret);
 		}

@@ -51,7 +51,7 @@ public class UIDialogMoney : UIDialog
     protected override void Active()
     {
         base.Active();
-        var json = App.Config.GetJson("thing", "5001");
+        var json = App.Config.GetJson("thing", Thing.moneyId);
         var iconUrl = json["icon"].AsString();
         this.icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + iconUrl);
     }

@@ -541,7 +541,7 @@ namespace Framework.AlsaTia.Small {
 						}
 					}
 
-					if(thing.tid == "5001") {
+					if(thing.tid == Thing.moneyId) {
 						Framework.App.Sound.PlayEffect(7);
 					}
 				}
