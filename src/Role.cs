@@ -421,7 +421,6 @@ public class Role: BaseObject
 	
 	public void SetupRandom()
 	{
-		var jRole = Data;
 		Setup();
 	}
 
@@ -451,8 +450,8 @@ public class Role: BaseObject
 		Debug.Log("--id tid num");
 		foreach (var t in things)
 		{
-			var tg = t.Value;
-			Debug.Log("--"+t.Key+" "+tg.tid+" x "+tg.count);
+			var thing = t.Value;
+			Debug.Log("--"+t.Key+" "+thing.tid+" x "+thing.count);
 		}
 		Debug.Log("-appoint------------");
 		Debug.Log("--value:" + AppointValue);
@@ -859,8 +858,8 @@ public class Role: BaseObject
 	
 	public void Disappoint(string tid, int round = int.MaxValue)
 	{
-		int v = appoints.RemoveAll((x)=>{return x.tid==tid && x.round==round;});
-		if (v > 0)
+		int removed = appoints.RemoveAll((x)=>{return x.tid==tid && x.round==round;});
+		if (removed > 0)
 		{
 			EmitAppointChange(null);
 		}
@@ -978,12 +977,12 @@ public class Role: BaseObject
         
         // 失败，自己财产洗牌
 		
-		int v = role.Power * Random.Range(1, 10) / 100;
+		int loss = role.Power * Random.Range(1, 10) / 100;
 		
-		AddPower(-v);
+		AddPower(-loss);
 		
 		int hurt = CheckHurt(role, false);
-		string msg = G.F(2008, role.Name, v, hurt<0?hurt.ToString():"+"+hurt);
+		string msg = G.F(2008, role.Name, loss, hurt<0?hurt.ToString():"+"+hurt);
 		EventLog.Bad(msg, G.S(2007));
 		Common.EmitEvent("role_fight", this, role, 1);// 1lose
 		EventLog.End();
