@@ -103,11 +103,11 @@ public class RoleAppoint : BaseObject
 	/// </summary>
 	public override string Serialize(JsonObject d = null)
 	{
-		bool tag = false;
+		bool returnString = false;
 		if (d == null)
 		{
 			d = new JsonObject();
-			tag = true;
+			returnString = true;
 		}
 		base.Serialize(d);
 
@@ -116,7 +116,7 @@ public class RoleAppoint : BaseObject
 		d["fighted"] = fighted ? 1 : 0;
 		d["power"] = power;
 
-		if (tag)
+		if (returnString)
 		{
 			return d.ToString();
 		}

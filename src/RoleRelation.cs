@@ -60,11 +60,11 @@ public class RoleRelation
 	/// </summary>
 	public string Serialize(JsonObject d = null)
 	{
-		bool tag = false;
+		bool returnString = false;
 		if (d == null)
 		{
 			d = new JsonObject();
-			tag = true;
+			returnString = true;
 		}
 
 		JsonObject jFeels = new JsonObject();
@@ -77,7 +77,7 @@ public class RoleRelation
 			jFeels[kv.Key] = jFeel;
 		}
 
-		if (tag)
+		if (returnString)
 		{
 			return d.ToString();
 		}
