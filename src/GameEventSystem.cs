@@ -167,7 +167,7 @@ public class GameEventSystem : GameSystem
 				case Operator.None:
 					r = a.ValueA != 0;
 					break;
-				case Operator.Min:
+				case Operator.GreaterEqual:
 					r = a.ValueA >= a.ValueB;
 					break;
 				case Operator.LessEqual:
