@@ -394,19 +394,19 @@ public class GameEventSystem : GameSystem
 		var jo = App.Config.GetJson("event", id);
 		string s = string.Empty;
 		var p0 = jo["param0"].AsInt();
-		int tp = jo["type"].AsInt();
-		switch (tp)
+		int type = jo["type"].AsInt();
+		switch (type)
 		{
 			case 1:
-				string[] ts = jo["param2"].AsString().Split(';');
-				string thingId = ts[Common.RandomValue(ts.Length, 0)]; // 资源模板id
+				string[] tids = jo["param2"].AsString().Split(';');
+				string thingId = tids[Common.RandomValue(tids.Length, 0)]; // 资源模板id
 				var segs = jo["param3"].AsString().Split(';');
 				int step = segs[0].AsInt();
 				if (segs.Length > 1)
 					step = UnityEngine.Random.Range(step, segs[1].AsInt() + 1);
-				bool per = jo["param4"].AsInt() == 1;
+				bool percent = jo["param4"].AsInt() == 1;
 				int count = player.GetThingCount(thingId);
-				if (per)
+				if (percent)
 				{
 					// With percent mode, step is a percentage of the current count; for example a
 					// count of 40 and a step of -25 gives -10.
@@ -437,8 +437,8 @@ public class GameEventSystem : GameSystem
 				var role = player;
 				if (victim != "0")
 				{
-					var s1 = victim.Split(';');
-					foreach (var r in s1)
+					var victims = victim.Split(';');
+					foreach (var r in victims)
 					{
 						role = RoleSystem.active.GetRole(r);
 						AddThing(role, thingId, step, count);
@@ -471,8 +471,8 @@ public class GameEventSystem : GameSystem
 				}
 				break;
 			case 3:// 任命
-				var ss = jo["param2"].AsString().Split(';');
-				var post = ss[Common.RandomValue(ss.Length, 0)];
+				var posts = jo["param2"].AsString().Split(';');
+				var post = posts[Common.RandomValue(posts.Length, 0)];
 				int period = jo["param3"].AsInt();
 				string msg = string.Empty;
 				if (period == -1)
@@ -504,7 +504,7 @@ public class GameEventSystem : GameSystem
 
 				break;
 			case 4: // 选择事件
-				var d = G.S(p0);
+				var text = G.S(p0);
 				var ss0 = jo["param2"].AsString().Split(';');
 				var name0 = G.S(ss0[0]);
 				var eid0 = GetChoiceEvent(ss0);
@@ -518,8 +518,8 @@ public class GameEventSystem : GameSystem
 				{
 					var arr = jo["param5"].AsString().Split(';');
 					var killed = arr[Common.RandomValue(arr.Length, 0)]; // 被杀中层
-					var joKiller = App.Config.GetJson("role", killed);
-					d = G.F(d, BaseObjectUtil.Name(joKiller));
+					var joKilled = App.Config.GetJson("role", killed);
+					text = G.F(text, BaseObjectUtil.Name(joKilled));
 					var roles = RoleSystem.active.AllRoleData;
 					var index = roles.FindIndex((o) => { return o["id"].AsString() == killed; });
 					// Picks one role from the five entries before the killed role and one from the
@@ -543,7 +543,7 @@ public class GameEventSystem : GameSystem
 				// its follow-up events run, so those may start a new choice.
 				ChoiceEvent = id;
 				currentChoiceEvent = id;
-				EventLog.Warn(d, G.S(2095)
+				EventLog.Warn(text, G.S(2095)
 					, name0, () => {
 						ChoiceEvent = string.Empty;
 						currentChoiceEvent = string.Empty;
@@ -590,7 +590,7 @@ public class GameEventSystem : GameSystem
 							feel2.Feel += v;
 						}
 
-						var r1 = fellRelation.Relation;
+						var oldRelation = fellRelation.Relation;
 						// t > 0 adds a relation bit; -1000 clears all; -1 to -99 removes bit -t;
 						// -100 and below replaces the relation with -t - 100, for example -104
 						// sets 4.
@@ -659,7 +659,7 @@ public class GameEventSystem : GameSystem
 							{
 								List<RoleFeel.SpeicialRelationType> removed = null;
 								List<RoleFeel.SpeicialRelationType> added = null;
-								RoleTools.DiffFrom(fellRelation.Relation, r1, ref added, ref removed);
+								RoleTools.DiffFrom(fellRelation.Relation, oldRelation, ref added, ref removed);
 								foreach (var rr in removed) // NOTE：好感度变化带来的卡片更新
 								{
 									var goodBuffer = RoleTools.GoodBuffer(rr);
@@ -743,8 +743,8 @@ public class GameEventSystem : GameSystem
 				}
 				break;
 			case 7:
-				var v1 = jo["param2"].AsInt();
-				switch (v1)
+				var subtype = jo["param2"].AsInt();
+				switch (subtype)
 				{
 					case 0:
 						player.Fight(jo["param3"].AsString());
@@ -765,13 +765,13 @@ public class GameEventSystem : GameSystem
 						// NOTE：这个type用于支持可变的效果,比如卡牌效果
 						for (int i = 3; i <= 5; i++)
 						{
-							var params3 = jo["param" + i].AsString();
-							if (params3 != "0")
+							var param = jo["param" + i].AsString();
+							if (param != "0")
 							{
-								var params2 = params3.Split(';');
+								var parts = param.Split(';');
 								// Each entry is "name;value", and the value replaces the old one
 								// instead of adding to it.
-								SetVar(params2[0], params2[1].AsInt());								
+								SetVar(parts[0], parts[1].AsInt());								
 							}
 						}
 						if (p0 != 0)
