@@ -810,7 +810,7 @@ public class GameEventSystem : GameSystem
 	{
 		if (n > 0)
 		{
-			var t = role.AddThing(tid, n);
+			role.AddThing(tid, n);
 		}
 		else
 		{
@@ -834,27 +834,26 @@ public class GameEventSystem : GameSystem
 	{
 		if (arr.Length > 2)
 		{
-			var arr1 = new string[arr.Length - 1];
-			var chance = new int[arr.Length - 1];
-			var need = false;
+			var ids = new string[arr.Length - 1];
+			var weights = new int[arr.Length - 1];
+			var weighted = false;
 			for (int i = 1; i < arr.Length; i++)
 			{
-				var s = arr[i];
-				var ss = s.Split('-');
-				arr1[i - 1] = ss[0];
-				if (!need)
-					need = ss.Length > 1;
-				chance[i - 1] = ss.Length <= 1 ? 1 : ss[1].AsInt();
+				var ss = arr[i].Split('-');
+				ids[i - 1] = ss[0];
+				if (!weighted)
+					weighted = ss.Length > 1;
+				weights[i - 1] = ss.Length <= 1 ? 1 : ss[1].AsInt();
 			}
 
-			if (need)
+			if (weighted)
 			{
-				var ss1 = Common.RandomIndex(chance.Length, 1, chance);
-				return new string[]{ arr1[ss1[0]] };
+				var picked = Common.RandomIndex(weights.Length, 1, weights);
+				return new string[]{ ids[picked[0]] };
 			}
 			else
 			{
-				return arr1;
+				return ids;
 			}
 		}
 		return new string[] { arr[1] };
@@ -904,8 +903,7 @@ public class GameEventSystem : GameSystem
 		}
 		else if (id.AsInt() < 100)
 		{
-			var roles1 = RoleSystem.GetPlaceRoles(id);
-			roles = roles1.Select((o) => {
+			roles = RoleSystem.GetPlaceRoles(id).Select((o) => {
 				return o["id"].AsString();
 			}).ToList();
 		}
