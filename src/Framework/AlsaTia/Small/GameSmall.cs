@@ -221,8 +221,8 @@ namespace Framework.AlsaTia.Small {
 			//创建本回合事件日志
 			EventLog.Begin();
 			{
-				string @string = G.F(2001, this.place.Name);
-				EventLog.Log(@string, G.S(2002));
+				string msg = G.F(2001, this.place.Name);
+				EventLog.Log(msg, G.S(2002));
 			}
 			
 			// Order matters: things update first, then duels are checked, then systems run their
@@ -278,8 +278,8 @@ namespace Framework.AlsaTia.Small {
 			for (int i = 0; i < appoints.Count; ++i) {
 				RoleAppoint ra = appoints[i];
 				if(!ra.Fighted && round >= ra.round){
-					int c = player.FightAppointed(ra);
-					if(c == 0) {
+					int result = player.FightAppointed(ra);
+					if(result == 0) {
 						NextFight(true);
 					} else {
 						GameBase.active.GameOver("fight");
@@ -461,12 +461,12 @@ namespace Framework.AlsaTia.Small {
 				}
 			}
 
-			int s = 4001, e2 = 4050;
-			int i = 1000000;
+			int firstRank = 4001, lastRank = 4050;
+			int maxPower = 1000000;
 			// Power maps linearly onto 50 rank strings, 4001..4050: power 500000 gives idx 25,
 			// which is string 4026; values outside the range are clamped.
-			int cnt = e2 - s + 1, idx = Mathf.Clamp (player.Power * cnt / i, 0, cnt - 1);
-			string rank = G.S(s + idx);
+			int cnt = lastRank - firstRank + 1, idx = Mathf.Clamp (player.Power * cnt / maxPower, 0, cnt - 1);
+			string rank = G.S(firstRank + idx);
 
 			int winTimes = GetStat("win");
 			int loseTimes = GetStat("lose");
@@ -484,9 +484,9 @@ namespace Framework.AlsaTia.Small {
 					// Walks single-bit flag values by shifting left; i2 picks the matching string,
 					// starting at 3034.
 					for (RoleFeel.SpeicialRelationType sp = RoleFeel.SpeicialRelationType.Min; sp <= RoleFeel.SpeicialRelationType.SupporterOut; sp = (RoleFeel.SpeicialRelationType)((int)sp << 1)) {
-						List<string> psrs = r.GetRoles (sp);
-						if(psrs.Count > 0){
-							rels.Add(G.F(3034 + i2, psrs.Count, RoleTools.SpeicialRelationTypeString(sp)));
+						List<string> roleIds = r.GetRoles (sp);
+						if(roleIds.Count > 0){
+							rels.Add(G.F(3034 + i2, roleIds.Count, RoleTools.SpeicialRelationTypeString(sp)));
 						}
 						i2++;
 					}
@@ -495,14 +495,14 @@ namespace Framework.AlsaTia.Small {
 					relDesc = G.F(3033, string.Join(",", rels.ToArray()));
 				}			
 			}
-			string r2 = G.F(3026, Framework.App.Data.UserName, player.Age, diedDesc, things.Count, bestSkill, bestEquipment, rank, player.Power, winTimes, loseTimes, poisonTimes, relDesc);
-			Result = r2;
+			string resultText = G.F(3026, Framework.App.Data.UserName, player.Age, diedDesc, things.Count, bestSkill, bestEquipment, rank, player.Power, winTimes, loseTimes, poisonTimes, relDesc);
+			Result = resultText;
 			UIContainer container = Framework.App.UI.GetContainer (UIShowLevel.Default);
 			// Open dialogs are hidden before the result screen is shown.
 			foreach (UIDialog dialog in container.transform.GetComponentsInChildren<UIDialog>()) {
 				dialog.Hide();
 			}
-			base._Over(r2);
+			base._Over(resultText);
 			// The record is cleared after the base shows the result, so a finished run can't be
 			// resumed.
 			ClearRecord ();
