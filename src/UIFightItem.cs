@@ -17,11 +17,11 @@ public class UIFightItem : ListCtrlItem
     public override void OnInit()
     {
         var record = data as RoleAppoint;
-        var relation = record.role.Data;
-        name.SetTextRaw(relation.Name());
+        var roleData = record.role.Data;
+        name.SetTextRaw(roleData.Name());
         desc.SetTextFormat(record.role.Power);
         var game = (GameBase.active as GameSmall);
-        var iconUrl = relation["icon"].AsString();
+        var iconUrl = roleData["icon"].AsString();
         icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + iconUrl);
         if (!record.Fighted)
         {
@@ -53,7 +53,7 @@ public class UIFightItem : ListCtrlItem
         if (name == "fight")
         {
             var record = data as RoleAppoint;
-            var d = UIDialogAppoint.ShowAppointed(record.role, () =>
+            UIDialogAppoint.ShowAppointed(record.role, () =>
             {
                 Fight();
             });
@@ -64,12 +64,12 @@ public class UIFightItem : ListCtrlItem
     {
         var game = (GameBase.active as GameSmall);
         var record = data as RoleAppoint;
-        int eventId = game.player.FightAppointed(record);
+        int result = game.player.FightAppointed(record);
         btn.SetActive(false);
         num.gameObject.SetActive(false);
         fighted.SetActive(true);
-        // An event id of zero means the run goes on; any other ends the game.
-        if (eventId == 0)
+        // A result of zero (a win) means the run goes on; any other ends the game.
+        if (result == 0)
             game.NextFight(false);
         else
             GameBase.active.GameOver("fight");

@@ -27,9 +27,9 @@ public class UIPageFight : PageBase
 
     void OnUpdatePower(object[] p)
     {
-        var player = (Role)p[0];
+        var role = (Role)p[0];
         var game = GameBase.active as GameSmall;
-        if (player == game.player)
+        if (role == game.player)
             textPower.SetTextFormat(game.player.Power);
     }
 
