@@ -63,7 +63,6 @@ public class RoleSystem : GameSystem
 	{
 		get
 		{
-			var names = new List<string>(firstNames);
 			var first = firstNames[Common.RandomValue(firstNames.Count)];
 			var last = lastNames[Common.RandomValue(lastNames.Count)];
 			return first + last;
@@ -168,7 +167,7 @@ public class RoleSystem : GameSystem
 	/// </summary>
 	public static List<JsonObject> GetPlaceRoles(string tid, bool includePlayer = false)
 	{
-		var role = active.FindRoles(o => o["place"].AsString() == tid);
+		var placeRoles = active.FindRoles(o => o["place"].AsString() == tid);
 		if (includePlayer)
 		{
 			GameSmall game = (GameSmall)GameBase.active;
@@ -183,17 +182,17 @@ public class RoleSystem : GameSystem
 						var json = App.Config.GetJson("role", r);
 						if (json["place"].AsString() == tid)
 						{
-							role.Add(json);
+							placeRoles.Add(json);
 						}
 					}
 				}
 			}
 		}
-		role.Sort(delegate(JsonObject a, JsonObject b)
+		placeRoles.Sort(delegate(JsonObject a, JsonObject b)
 		          {
 			return b["power"].AsInt() - a["power"].AsInt();
 		});
-		return role;
+		return placeRoles;
 	}
 
 	/// <summary>
@@ -217,12 +216,11 @@ public class RoleSystem : GameSystem
 		newRole["age"] = 1;
 		newRole["life"] = 60;
 		newRole["health"] = 100;
-		var thingShop = GetPlaceRoles(place);
+		var placeRoles = GetPlaceRoles(place);
 		// This line needs at least three roles at the chosen place, otherwise GetRange throws.
-		thingShop = thingShop.GetRange(0, 3);
-		var role = thingShop[Common.RandomValue(thingShop.Count)];
-		object thing = role["thing"];
-		newRole["thing"] = thing;
+		placeRoles = placeRoles.GetRange(0, 3);
+		var role = placeRoles[Common.RandomValue(placeRoles.Count)];
+		newRole["thing"] = role["thing"];
 		newRole["drop"] = string.Empty;
 		AllRoleData.Add(newRole);
 		randomRoleData.Add(newRole);
@@ -276,15 +274,14 @@ public class RoleSystem : GameSystem
 
 	public List<JsonObject> FindRoles(Predicate<JsonObject> match)
 	{
-		var list = AllRoleData.FindAll(match);
-		return list;
+		return AllRoleData.FindAll(match);
 	}
 
 	/// <summary>
 	/// Returns a random order. It is not a consistent comparison, so the power bands pick their
 	/// random subset by a random key instead.
 	/// </summary>
-	private static int CompareSpeed(JsonObject a, JsonObject b)
+	private static int CompareRandom(JsonObject a, JsonObject b)
 	{
 		return UnityEngine.Random.Range(0f, 1f) < 0.5f? 1: -1;
 	}
@@ -319,11 +316,11 @@ public class RoleSystem : GameSystem
 		for (int i = 0; i < ranges.Length; i ++)
 		{
 			var range = ranges[i];
-			int p_min = playerPower * (100 + range[0]) / 100;
-			int p_max = playerPower * (100 + range[1]) / 100;
+			int minPower = playerPower * (100 + range[0]) / 100;
+			int maxPower = playerPower * (100 + range[1]) / 100;
 			var list = active.FindRoles(o => {
 				var p = o["power"].AsInt();
-				return p >= p_min && p <= p_max;
+				return p >= minPower && p <= maxPower;
 			});
 			var count = counts[i];
 			if (list.Count > count)
@@ -378,10 +375,10 @@ public class RoleSystem : GameSystem
 		if (power > monsterMaxPower)
 		{
 			var newMaxPower = (int)(power * 1.5f);
-			var duval = (newMaxPower - monsterMaxPower) / randomRoleCount;
+			var step = (newMaxPower - monsterMaxPower) / randomRoleCount;
 			for (int i = 0; i < randomRoleCount; i ++)
 			{
-				var newPower = monsterMaxPower + (i + 1) * duval;
+				var newPower = monsterMaxPower + (i + 1) * step;
 				RandomRole(newPower);
 			}
 			monsterMaxPower = newMaxPower;
