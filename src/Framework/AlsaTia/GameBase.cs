@@ -118,9 +118,9 @@ namespace Framework.AlsaTia {
 				}
 				// startParam is "id;mode"; a missing part falls back to "0", e.g. "3" gives id 3,
 				// mode 0.
-				string[] t = startParam.Split (';');
-				id = t.Length > 0 ? t [0] : "0";
-				mode = t.Length > 1 ? t [1] : "0";
+				string[] parts = startParam.Split (';');
+				id = parts.Length > 0 ? parts [0] : "0";
+				mode = parts.Length > 1 ? parts [1] : "0";
 				// Started must be set before _Start, because subclasses start systems that read
 				// Started and GameStarted.
 				started = true;
@@ -175,8 +175,7 @@ namespace Framework.AlsaTia {
 		#region entity
 
 		public GameObject CreateEntity(string name){
-			GameObject go = gameObjectPool.New(name);
-			return go;
+			return gameObjectPool.New(name);
 		}
 
 		/// <summary>
