@@ -33,22 +33,22 @@ public class Item : Thing
 			case 1:
 			{
 				var param1 = Data["param1"].AsString();
-				var param2 = Data["param3"].AsString();
-				int[] tempodds = null;
-				if (param2 != "0")
+				var param3 = Data["param3"].AsString();
+				int[] weights = null;
+				if (param3 != "0")
 				{
-					var odds1 = param2.Split(new char[]{';'});
-					tempodds = new int[odds1.Length];
-					for (int i = 0; i < odds1.Length; i ++)
+					var weightTexts = param3.Split(new char[]{';'});
+					weights = new int[weightTexts.Length];
+					for (int i = 0; i < weightTexts.Length; i ++)
 					{
-						tempodds[i] = odds1[i].AsInt();
+						weights[i] = weightTexts[i].AsInt();
 					}
 				}
 				var items = param1.Split(new char[]{';'});
-				if (tempodds != null)
+				if (weights != null)
 				{
-					var an = items[Common.RandomWeight(tempodds)];
-					items = new string[]{an};
+					var picked = items[Common.RandomWeight(weights)];
+					items = new string[]{picked};
 				}
 
 				foreach (var itemString in items)
