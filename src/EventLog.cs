@@ -224,8 +224,7 @@ public class EventLog : SingletonScript<EventLog>
 				// Wraps button callbacks so that pressing either one also resumes printing.
 				onLeft = delegate
 				{
-					var onLeft1 = (VoidDelegate)args[4];
-					onLeft1();
+					((VoidDelegate)args[4])();
 					printWaitNext = false;
 				};
 			}
@@ -233,8 +232,7 @@ public class EventLog : SingletonScript<EventLog>
 			{
 				onRight = delegate
 				{
-					var onRight1 = (VoidDelegate)args[6];
-					onRight1();
+					((VoidDelegate)args[6])();
 					printWaitNext = false;
 				};
 			}
@@ -261,42 +259,42 @@ public class EventLog : SingletonScript<EventLog>
 	string FoldString(string s, bool slice = false)
 	{
 		var ret = string.Empty;
-		var a = s.Split('\n');
-		int foldCount, n;
-		var l = Unfold(a[0], out foldCount);
-		for (int i = 1; i < a.Length; i++)
+		var lines = s.Split('\n');
+		int foldCount, count;
+		var last = Unfold(lines[0], out foldCount);
+		for (int i = 1; i < lines.Length; i++)
 		{
-			var r = Unfold(a[i], out n);
-			if (r == l)
+			var line = Unfold(lines[i], out count);
+			if (line == last)
 			{
-				foldCount += n;
+				foldCount += count;
 			}
 			else
 			{
-				if (!string.IsNullOrEmpty(l))
+				if (!string.IsNullOrEmpty(last))
 				{
 					if (foldCount > 1)
 					{
-						ret += G.F(foldStringFormat, l, foldCount) + "\n";
+						ret += G.F(foldStringFormat, last, foldCount) + "\n";
 					}
 					else
 					{
-						ret += l + "\n";
+						ret += last + "\n";
 					}
 				}
-				foldCount = n;
-				l = r;
+				foldCount = count;
+				last = line;
 			}
 		}
-		if (!string.IsNullOrEmpty(l))
+		if (!string.IsNullOrEmpty(last))
 		{
 			if (foldCount > 1)
 			{
-				ret += G.F(foldStringFormat, l, foldCount) + "\n";
+				ret += G.F(foldStringFormat, last, foldCount) + "\n";
 			}
 			else
 			{
-				ret += l + "\n";
+				ret += last + "\n";
 			}
 		}
 		if (slice)
