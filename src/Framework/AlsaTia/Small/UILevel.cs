@@ -66,12 +66,11 @@ namespace Framework.AlsaTia.Small
 			GameObject go = UISystem.CurrentSelectedGameObject;
 			// Level numbers are 1-based across pages. On page 2 with 12 buttons, index 3 gives 3 +
 			// 24 + 1 = 28.
-			int num = go.name.GetIndex() + page * PageSize + 1;
-			int score = GameBase.GetScore ("0") + 1;
+			int level = go.name.GetIndex() + page * PageSize + 1;
 
-			if (num <= totalLevel) {
+			if (level <= totalLevel) {
 				Hide ();
-				string param=num.ToString()+";0";
+				string param=level.ToString()+";0";
 				Framework.App.UI.Show ("UIGame", param);
 			} else {
 				UIDialog.ShowDialog1(1011, 1012, 0, ()=>{
