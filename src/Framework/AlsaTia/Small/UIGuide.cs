@@ -103,10 +103,10 @@ namespace Framework.AlsaTia.Small {
 				DG.Tweening.DOTween.Sequence().Append(txt.DOScale(Vector3.one * 1.5f, 0.5f)).Append(txt.DOScale(Vector3.one * 1f, 0.25f)).SetLoops(-1).SetUpdate(true).SetId("skip_effect");
 
 				// Stores the highest guide page finished, never a lower one.
-				int gp = Record.Get("guide", -1);
-				int i = (int)((object[])p)[0];
-				if(i > gp) {
-					Record.Set("guide", i);
+				int finished = Record.Get("guide", -1);
+				int page = (int)((object[])p)[0];
+				if(page > finished) {
+					Record.Set("guide", page);
 				}
 			}
 		}
