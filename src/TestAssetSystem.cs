@@ -65,7 +65,7 @@ public class TestAssetSystem : MonoBehaviour
     IEnumerator _AssetSystem()
     {
         var obj1 = (GameObject)App.Asset.Load("res://Test/cube", null);
-        var go1 = (GameObject)Instantiate(obj1);
+        var go1 = Instantiate(obj1);
         go1.name = "App.Asset.Load";
 
         yield return App.Asset.LoadAsync("res://Test/cube");
