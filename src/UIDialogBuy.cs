@@ -67,8 +67,8 @@ public class UIDialogBuy : UIDialog
         var game = (GameBase.active as GameSmall);
         player = game.player;
         data = App.Config.GetJson("thing", buyThingId);
-        var icon = data["icon"].AsString();
-        this.icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + icon);
+        var iconName = data["icon"].AsString();
+        this.icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + iconName);
         textName.SetTextRaw(data.Name());
         textDesc.SetTextRaw(data.Desc());
         textMoney.SetTextFormat(player.Money);
