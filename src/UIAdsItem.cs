@@ -109,8 +109,8 @@ public class UIAdsItem : ListCtrlItem
         var player = game.player;
         var num = tids.Length <= 1 ? 1 : tids[1].AsInt();
         var item = player.AddThing(tids[0], num);
-        var how = (2047).F(item.Data.Name(), num);
-        EventLog.Good(how, textName.t.text);
+        var msg = (2047).F(item.Data.Name(), num);
+        EventLog.Good(msg, textName.t.text);
     }
 
     protected override void Init()

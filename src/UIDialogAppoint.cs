@@ -19,8 +19,8 @@ public class UIDialogAppoint : UIDialog
         d.Title = role.Data.Name();
         d.icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + role.Data["icon"].AsString());
         d.textPower.SetTextFormat(role.Power);
-        var pdata = App.Config.GetJson("place", role.Data["place"].AsString());
-        d.textPlace.SetTextRaw(pdata.Name());
+        var placeData = App.Config.GetJson("place", role.Data["place"].AsString());
+        d.textPlace.SetTextRaw(placeData.Name());
         var things = role.GetThings();
         d.list.UpdateData(new List<object>(things.ToArray()));
         return d;

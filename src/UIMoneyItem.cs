@@ -18,12 +18,12 @@ public class UIMoneyItem : ListCtrlItem
             transform.Find("bg/desc").gameObject.SetActive(true);
         }
         catch (System.Exception) { }
-        int num = DataSystem.Money;
-        textNum.gameObject.SetActive(num > 0);
-        btnImport.interactable = num > 0;
-        if (num > 0)
+        int money = DataSystem.Money;
+        textNum.gameObject.SetActive(money > 0);
+        btnImport.interactable = money > 0;
+        if (money > 0)
         {
-            textNum.SetTextFormat(num);
+            textNum.SetTextFormat(money);
         }
     }
 
