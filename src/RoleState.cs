@@ -53,8 +53,7 @@ public class RoleState : Thing
     /// </summary>
     public override int UpdatePower()
     {
-        int p = base.UpdatePower();
-        return p + power;
+        return base.UpdatePower() + power;
     }
 
     public override void UpdateRound()
@@ -92,13 +91,13 @@ public class RoleState : Thing
                 ChangeProp(3012, 2084);
                 if (round == 0)
                 {
-                    var pn = string.Empty;
-                    var v = ChangeOneProp(Data["param6"].AsString(), ref pn);
+                    var prop = string.Empty;
+                    var v = ChangeOneProp(Data["param6"].AsString(), ref prop);
                     // Stores the applied amount and attribute name so the exact change can be
                     // reversed on expiry.
                     param1 = v.AsString();
-                    param2 = pn;
-                    var msg = 3021.F(Name, role.Name, Role.GetPropName(pn), v < 0 ? v.ToString() : "+" + v);
+                    param2 = prop;
+                    var msg = 3021.F(Name, role.Name, Role.GetPropName(prop), v < 0 ? v.ToString() : "+" + v);
                     if (Data["param5"].AsInt() == 0)
                         EventLog.Good(msg, 2083.S());
                     else
@@ -125,9 +124,9 @@ public class RoleState : Thing
                         // Reverses the amount stored at the start, so expiry undoes only what this
                         // state added.
                         int v = -param1.AsInt();
-                        var pn = param2;
-                        role.AddProp(pn, v, false);
-                        var msg = 3022.F(Name, role.Name, Role.GetPropName(pn), v < 0 ? v.ToString() : "+" + v);
+                        var prop = param2;
+                        role.AddProp(prop, v, false);
+                        var msg = 3022.F(Name, role.Name, Role.GetPropName(prop), v < 0 ? v.ToString() : "+" + v);
                         if (Data["param5"].AsInt() == 0)
                             EventLog.Bad(msg, 2083.S());
                         else
