@@ -480,8 +480,8 @@ public class GameEventSystem : GameSystem
 					msg = player.Appoint(post);
 					if (msg.Length == 0)
 					{
-						var a1 = player.GetAppoint(post);
-						s = G.F(p0, a1.role.Name);
+						var appoint = player.GetAppoint(post);
+						s = G.F(p0, appoint.role.Name);
 					}
 				}
 				else
@@ -492,8 +492,8 @@ public class GameEventSystem : GameSystem
 					msg = player.Appoint(post, endRound);
 					if (msg.Length == 0)
 					{
-						var a2 = player.GetAppoint(post, endRound);
-						s = G.F(p0, a2.role.Name, period);
+						var appoint = player.GetAppoint(post, endRound);
+						s = G.F(p0, appoint.role.Name, period);
 					}
 				}
 
@@ -581,7 +581,7 @@ public class GameEventSystem : GameSystem
 					var relation = RelationSystem.active.GetRelation(roleId);
 					foreach (var feelId in ss3)
 					{
-						var fellRelation = relation.GetFeel(feelId);
+						var roleFeel = relation.GetFeel(feelId);
 						var feel = v;
 						if (v != 0)
 						{
@@ -590,7 +590,7 @@ public class GameEventSystem : GameSystem
 							feel2.Feel += v;
 						}
 
-						var oldRelation = fellRelation.Relation;
+						var oldRelation = roleFeel.Relation;
 						// t > 0 adds a relation bit; -1000 clears all; -1 to -99 removes bit -t;
 						// -100 and below replaces the relation with -t - 100, for example -104
 						// sets 4.
@@ -599,7 +599,7 @@ public class GameEventSystem : GameSystem
 						{
 							relationTypeId = t;
 							// 追加关系
-							fellRelation.Relation = fellRelation.Relation | (RoleFeel.SpeicialRelationType)t;
+							roleFeel.Relation = roleFeel.Relation | (RoleFeel.SpeicialRelationType)t;
 						}
 						else if (t < 0)
 						{
@@ -607,21 +607,21 @@ public class GameEventSystem : GameSystem
 							if (alt == 1000) // 全
 							{
 								// 清空关系
-								fellRelation.Relation = 0;
-								relationTypeId = (int)fellRelation.Relation;
+								roleFeel.Relation = 0;
+								relationTypeId = (int)roleFeel.Relation;
 							}
 							else
 							{
 								if (alt < 100)
 								{
 									// 删除关系
-									fellRelation.Relation = fellRelation.Relation & ~(RoleFeel.SpeicialRelationType)alt;
+									roleFeel.Relation = roleFeel.Relation & ~(RoleFeel.SpeicialRelationType)alt;
 									relationTypeId = alt;
 								}
 								else
 								{
-									fellRelation.Relation = (RoleFeel.SpeicialRelationType)(alt - 100);
-									relationTypeId = (int)fellRelation.Relation;
+									roleFeel.Relation = (RoleFeel.SpeicialRelationType)(alt - 100);
+									relationTypeId = (int)roleFeel.Relation;
 								}
 							}
 						}
@@ -659,40 +659,40 @@ public class GameEventSystem : GameSystem
 							{
 								List<RoleFeel.SpeicialRelationType> removed = null;
 								List<RoleFeel.SpeicialRelationType> added = null;
-								RoleTools.DiffFrom(fellRelation.Relation, oldRelation, ref added, ref removed);
-								foreach (var rr in removed) // NOTE：好感度变化带来的卡片更新
+								RoleTools.DiffFrom(roleFeel.Relation, oldRelation, ref added, ref removed);
+								foreach (var removedType in removed) // NOTE：好感度变化带来的卡片更新
 								{
-									var goodBuffer = RoleTools.GoodBuffer(rr);
+									var goodBuffer = RoleTools.GoodBuffer(removedType);
 									if (goodBuffer.Length > 0)
 									{
 										var thingList = player.GetThings(goodBuffer);
 										foreach (var thing in thingList)
 										{
-											if (thing.param1 == feelId && thing.param2.AsInt() == (int)rr)
+											if (thing.param1 == feelId && thing.param2.AsInt() == (int)removedType)
 											{
-												var p = player.Power;
+												var powerBefore = player.Power;
 												player.RemoveThing(thing.id);
-												var p1 = player.Power - p;
-												EventLog.Bad(G.F(3014, thing.Name, p1 >= 0 ? "+" + p1 : p1.ToString()), G.S(2083));
+												var change = player.Power - powerBefore;
+												EventLog.Bad(G.F(3014, thing.Name, change >= 0 ? "+" + change : change.ToString()), G.S(2083));
 												break;
 											}
 										}
 									}
 								}
-								foreach (var aa in added)
+								foreach (var addedType in added)
 								{
-									var goodBuffer = RoleTools.GoodBuffer(aa);
+									var goodBuffer = RoleTools.GoodBuffer(addedType);
 									if (goodBuffer.Length > 0)
 									{
 										// SetParam is called before AddThing so the new card
 										// records the role and relation type that the removal loop
 										// matches on.
-										ThingFactory.SetParam(feelId, ((int)aa).ToString());
-										var p = player.Power;
+										ThingFactory.SetParam(feelId, ((int)addedType).ToString());
+										var powerBefore = player.Power;
 										var thing = player.AddThing(goodBuffer, 1);
-										var p1 = player.Power - p;
+										var change = player.Power - powerBefore;
 										EventLog.Good(G.F(3013, thing.Name
-											, p1 >= 0 ? "+" + p1 : p1.ToString()), G.S(2083));
+											, change >= 0 ? "+" + change : change.ToString()), G.S(2083));
 									}
 								}
 							}
