@@ -574,12 +574,12 @@ public class GameEventSystem : GameSystem
 				svs = vs.Split(';');
 				if (svs.Length > 1)
 					vs = svs[Common.RandomValue(svs.Length, 0)];
-				var ss2 = this.GetRoles(sv);
-				var ss3 = this.GetRoles(vs);
-				foreach (var roleId in ss2)
+				var roleIds = this.GetRoles(sv);
+				var feelIds = this.GetRoles(vs);
+				foreach (var roleId in roleIds)
 				{
 					var relation = RelationSystem.active.GetRelation(roleId);
-					foreach (var feelId in ss3)
+					foreach (var feelId in feelIds)
 					{
 						var roleFeel = relation.GetFeel(feelId);
 						var feel = v;
