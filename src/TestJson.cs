@@ -42,15 +42,15 @@ public class TestApp : MonoBehaviour
 
         // Every value in this JSON is a quoted string, including the ones for the int, bool and
         // float fields, so it shows how JsonUtility treats type mismatches.
-        var ret1 = JsonUtility.FromJson<TestJson>("{\"i\": \"1\", \"b\":\"2\", \"s\":\"3\", \"f\":\"4.2\"}");
-        print(string.Format("{0} {1} {2} {3}", ret1.i, ret1.b, ret1.s, ret1.f));
+        var test = JsonUtility.FromJson<TestJson>("{\"i\": \"1\", \"b\":\"2\", \"s\":\"3\", \"f\":\"4.2\"}");
+        print(string.Format("{0} {1} {2} {3}", test.i, test.b, test.s, test.f));
 
-        print(JsonUtility.ToJson(ret1, prettyPrint: true));
-        var ret2 = new Dictionary<string, string>();
-        ret2.Add("a", "445");
-        ret2.Add("1", "afsdaf");
+        print(JsonUtility.ToJson(test, prettyPrint: true));
+        var dict = new Dictionary<string, string>();
+        dict.Add("a", "445");
+        dict.Add("1", "afsdaf");
         // JsonUtility does not serialize a Dictionary at the top level, so this prints no keys.
-        print(JsonUtility.ToJson(ret2, prettyPrint: true));
+        print(JsonUtility.ToJson(dict, prettyPrint: true));
 
         var src = Common.String2Bytes("this is gallaza");
         // aes-256-cbc needs a 32-byte key and a 16-byte IV, which these ASCII strings supply.
