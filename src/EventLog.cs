@@ -24,7 +24,7 @@ public class EventLog : SingletonScript<EventLog>
 	LogType logType;
 
 	bool printWaitNext;
-	bool pageHasNoLog;
+	bool pageHasNonLog;
 
 	public static void Log(string text, string title, string left = "", VoidDelegate cb0 = null, string right = null, VoidDelegate cb1 = null)
 	{
@@ -92,9 +92,9 @@ public class EventLog : SingletonScript<EventLog>
 				}
 				pageText += textAppend;
 				// Any non-Log entry in a page makes the page show as a dialog when flushed.
-				if(!pageHasNoLog && type != LogType.Log)
+				if(!pageHasNonLog && type != LogType.Log)
 				{
-					pageHasNoLog = true;
+					pageHasNonLog = true;
 				}
 
 				// The entry is removed only after handling, since PrintNext peeks rather than
@@ -350,7 +350,7 @@ public class EventLog : SingletonScript<EventLog>
 		content.SetSize(contentSize);
 		scrollRect.MoveToMax ();
 
-		if(pageHasNoLog)
+		if(pageHasNonLog)
 		{
 			var d = UIDialog.ShowDialog1(pageText, pageTitle, string.Empty, EndPrintWait);
 			printWaitNext = true;
@@ -360,7 +360,7 @@ public class EventLog : SingletonScript<EventLog>
 
 		pageText = string.Empty;
 		pageTitle = string.Empty;
-		pageHasNoLog = false;
+		pageHasNonLog = false;
 	}
 
 	string GetLogColor(LogType logType)
