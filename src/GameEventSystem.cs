@@ -711,9 +711,9 @@ public class GameEventSystem : GameSystem
 					// "0" runs every nonempty event in param2 to param5 in order.
 					for (int i = 2; i <= 5; i++)
 					{
-						var did = jo["param" + i].AsString();
-						if (did.Length > 0 && did != "0")
-							DoEvent(did);
+						var eventId = jo["param" + i].AsString();
+						if (eventId.Length > 0 && eventId != "0")
+							DoEvent(eventId);
 					}
 				}
 				else
@@ -737,9 +737,9 @@ public class GameEventSystem : GameSystem
 						var c = ed.conds[0];
 						index = (c.ValueA % 4 + 4) % 4;
 					}
-					var did = jo["param" + (2 + index)].AsString();
-					if (did.Length > 0 && did != "0")
-						DoEvent(did);
+					var eventId = jo["param" + (2 + index)].AsString();
+					if (eventId.Length > 0 && eventId != "0")
+						DoEvent(eventId);
 				}
 				break;
 			case 7:
