@@ -104,7 +104,7 @@ public class GameEventSystem : GameSystem
 			switch (name.Substring(0, 1))
 			{
 				case "m":
-					thingId = "5001";
+					thingId = Thing.moneyId;
 					break;
 				case "r": // 关系值
 					var roleId = name.Substring(1);
@@ -167,7 +167,7 @@ public class GameEventSystem : GameSystem
 				case Operator.None:
 					r = a.ValueA != 0;
 					break;
-				case Operator.Min:
+				case Operator.GreaterEqual:
 					r = a.ValueA >= a.ValueB;
 					break;
 				case Operator.LessEqual:
@@ -394,19 +394,19 @@ public class GameEventSystem : GameSystem
 		var jo = App.Config.GetJson("event", id);
 		string s = string.Empty;
 		var p0 = jo["param0"].AsInt();
-		int tp = jo["type"].AsInt();
-		switch (tp)
+		int type = jo["type"].AsInt();
+		switch (type)
 		{
 			case 1:
-				string[] ts = jo["param2"].AsString().Split(';');
-				string thingId = ts[Common.RandomValue(ts.Length, 0)]; // 资源模板id
+				string[] tids = jo["param2"].AsString().Split(';');
+				string thingId = tids[Common.RandomValue(tids.Length, 0)]; // 资源模板id
 				var segs = jo["param3"].AsString().Split(';');
 				int step = segs[0].AsInt();
 				if (segs.Length > 1)
 					step = UnityEngine.Random.Range(step, segs[1].AsInt() + 1);
-				bool per = jo["param4"].AsInt() == 1;
+				bool percent = jo["param4"].AsInt() == 1;
 				int count = player.GetThingCount(thingId);
-				if (per)
+				if (percent)
 				{
 					// With percent mode, step is a percentage of the current count; for example a
 					// count of 40 and a step of -25 gives -10.
@@ -437,8 +437,8 @@ public class GameEventSystem : GameSystem
 				var role = player;
 				if (victim != "0")
 				{
-					var s1 = victim.Split(';');
-					foreach (var r in s1)
+					var victims = victim.Split(';');
+					foreach (var r in victims)
 					{
 						role = RoleSystem.active.GetRole(r);
 						AddThing(role, thingId, step, count);
@@ -471,8 +471,8 @@ public class GameEventSystem : GameSystem
 				}
 				break;
 			case 3:// 任命
-				var ss = jo["param2"].AsString().Split(';');
-				var post = ss[Common.RandomValue(ss.Length, 0)];
+				var posts = jo["param2"].AsString().Split(';');
+				var post = posts[Common.RandomValue(posts.Length, 0)];
 				int period = jo["param3"].AsInt();
 				string msg = string.Empty;
 				if (period == -1)
@@ -480,8 +480,8 @@ public class GameEventSystem : GameSystem
 					msg = player.Appoint(post);
 					if (msg.Length == 0)
 					{
-						var a1 = player.GetAppoint(post);
-						s = G.F(p0, a1.role.Name);
+						var appoint = player.GetAppoint(post);
+						s = G.F(p0, appoint.role.Name);
 					}
 				}
 				else
@@ -492,8 +492,8 @@ public class GameEventSystem : GameSystem
 					msg = player.Appoint(post, endRound);
 					if (msg.Length == 0)
 					{
-						var a2 = player.GetAppoint(post, endRound);
-						s = G.F(p0, a2.role.Name, period);
+						var appoint = player.GetAppoint(post, endRound);
+						s = G.F(p0, appoint.role.Name, period);
 					}
 				}
 
@@ -504,7 +504,7 @@ public class GameEventSystem : GameSystem
 
 				break;
 			case 4: // 选择事件
-				var d = G.S(p0);
+				var text = G.S(p0);
 				var ss0 = jo["param2"].AsString().Split(';');
 				var name0 = G.S(ss0[0]);
 				var eid0 = GetChoiceEvent(ss0);
@@ -518,8 +518,8 @@ public class GameEventSystem : GameSystem
 				{
 					var arr = jo["param5"].AsString().Split(';');
 					var killed = arr[Common.RandomValue(arr.Length, 0)]; // 被杀中层
-					var joKiller = App.Config.GetJson("role", killed);
-					d = G.F(d, BaseObjectUtil.Name(joKiller));
+					var joKilled = App.Config.GetJson("role", killed);
+					text = G.F(text, BaseObjectUtil.Name(joKilled));
 					var roles = RoleSystem.active.AllRoleData;
 					var index = roles.FindIndex((o) => { return o["id"].AsString() == killed; });
 					// Picks one role from the five entries before the killed role and one from the
@@ -543,7 +543,7 @@ public class GameEventSystem : GameSystem
 				// its follow-up events run, so those may start a new choice.
 				ChoiceEvent = id;
 				currentChoiceEvent = id;
-				EventLog.Warn(d, G.S(2095)
+				EventLog.Warn(text, G.S(2095)
 					, name0, () => {
 						ChoiceEvent = string.Empty;
 						currentChoiceEvent = string.Empty;
@@ -574,14 +574,14 @@ public class GameEventSystem : GameSystem
 				svs = vs.Split(';');
 				if (svs.Length > 1)
 					vs = svs[Common.RandomValue(svs.Length, 0)];
-				var ss2 = this.GetRoles(sv);
-				var ss3 = this.GetRoles(vs);
-				foreach (var roleId in ss2)
+				var roleIds = this.GetRoles(sv);
+				var feelIds = this.GetRoles(vs);
+				foreach (var roleId in roleIds)
 				{
 					var relation = RelationSystem.active.GetRelation(roleId);
-					foreach (var feelId in ss3)
+					foreach (var feelId in feelIds)
 					{
-						var fellRelation = relation.GetFeel(feelId);
+						var roleFeel = relation.GetFeel(feelId);
 						var feel = v;
 						if (v != 0)
 						{
@@ -590,7 +590,7 @@ public class GameEventSystem : GameSystem
 							feel2.Feel += v;
 						}
 
-						var r1 = fellRelation.Relation;
+						var oldRelation = roleFeel.Relation;
 						// t > 0 adds a relation bit; -1000 clears all; -1 to -99 removes bit -t;
 						// -100 and below replaces the relation with -t - 100, for example -104
 						// sets 4.
@@ -599,7 +599,7 @@ public class GameEventSystem : GameSystem
 						{
 							relationTypeId = t;
 							// 追加关系
-							fellRelation.Relation = fellRelation.Relation | (RoleFeel.SpeicialRelationType)t;
+							roleFeel.Relation = roleFeel.Relation | (RoleFeel.SpeicialRelationType)t;
 						}
 						else if (t < 0)
 						{
@@ -607,21 +607,21 @@ public class GameEventSystem : GameSystem
 							if (alt == 1000) // 全
 							{
 								// 清空关系
-								fellRelation.Relation = 0;
-								relationTypeId = (int)fellRelation.Relation;
+								roleFeel.Relation = 0;
+								relationTypeId = (int)roleFeel.Relation;
 							}
 							else
 							{
 								if (alt < 100)
 								{
 									// 删除关系
-									fellRelation.Relation = fellRelation.Relation & ~(RoleFeel.SpeicialRelationType)alt;
+									roleFeel.Relation = roleFeel.Relation & ~(RoleFeel.SpeicialRelationType)alt;
 									relationTypeId = alt;
 								}
 								else
 								{
-									fellRelation.Relation = (RoleFeel.SpeicialRelationType)(alt - 100);
-									relationTypeId = (int)fellRelation.Relation;
+									roleFeel.Relation = (RoleFeel.SpeicialRelationType)(alt - 100);
+									relationTypeId = (int)roleFeel.Relation;
 								}
 							}
 						}
@@ -659,40 +659,40 @@ public class GameEventSystem : GameSystem
 							{
 								List<RoleFeel.SpeicialRelationType> removed = null;
 								List<RoleFeel.SpeicialRelationType> added = null;
-								RoleTools.DiffFrom(fellRelation.Relation, r1, ref added, ref removed);
-								foreach (var rr in removed) // NOTE：好感度变化带来的卡片更新
+								RoleTools.DiffFrom(roleFeel.Relation, oldRelation, ref added, ref removed);
+								foreach (var removedType in removed) // NOTE：好感度变化带来的卡片更新
 								{
-									var goodBuffer = RoleTools.GoodBuffer(rr);
+									var goodBuffer = RoleTools.GoodBuffer(removedType);
 									if (goodBuffer.Length > 0)
 									{
 										var thingList = player.GetThings(goodBuffer);
 										foreach (var thing in thingList)
 										{
-											if (thing.param1 == feelId && thing.param2.AsInt() == (int)rr)
+											if (thing.param1 == feelId && thing.param2.AsInt() == (int)removedType)
 											{
-												var p = player.Power;
+												var powerBefore = player.Power;
 												player.RemoveThing(thing.id);
-												var p1 = player.Power - p;
-												EventLog.Bad(G.F(3014, thing.Name, p1 >= 0 ? "+" + p1 : p1.ToString()), G.S(2083));
+												var change = player.Power - powerBefore;
+												EventLog.Bad(G.F(3014, thing.Name, change >= 0 ? "+" + change : change.ToString()), G.S(2083));
 												break;
 											}
 										}
 									}
 								}
-								foreach (var aa in added)
+								foreach (var addedType in added)
 								{
-									var goodBuffer = RoleTools.GoodBuffer(aa);
+									var goodBuffer = RoleTools.GoodBuffer(addedType);
 									if (goodBuffer.Length > 0)
 									{
 										// SetParam is called before AddThing so the new card
 										// records the role and relation type that the removal loop
 										// matches on.
-										ThingFactory.SetParam(feelId, ((int)aa).ToString());
-										var p = player.Power;
+										ThingFactory.SetParam(feelId, ((int)addedType).ToString());
+										var powerBefore = player.Power;
 										var thing = player.AddThing(goodBuffer, 1);
-										var p1 = player.Power - p;
+										var change = player.Power - powerBefore;
 										EventLog.Good(G.F(3013, thing.Name
-											, p1 >= 0 ? "+" + p1 : p1.ToString()), G.S(2083));
+											, change >= 0 ? "+" + change : change.ToString()), G.S(2083));
 									}
 								}
 							}
@@ -711,9 +711,9 @@ public class GameEventSystem : GameSystem
 					// "0" runs every nonempty event in param2 to param5 in order.
 					for (int i = 2; i <= 5; i++)
 					{
-						var did = jo["param" + i].AsString();
-						if (did.Length > 0 && did != "0")
-							DoEvent(did);
+						var eventId = jo["param" + i].AsString();
+						if (eventId.Length > 0 && eventId != "0")
+							DoEvent(eventId);
 					}
 				}
 				else
@@ -737,14 +737,14 @@ public class GameEventSystem : GameSystem
 						var c = ed.conds[0];
 						index = (c.ValueA % 4 + 4) % 4;
 					}
-					var did = jo["param" + (2 + index)].AsString();
-					if (did.Length > 0 && did != "0")
-						DoEvent(did);
+					var eventId = jo["param" + (2 + index)].AsString();
+					if (eventId.Length > 0 && eventId != "0")
+						DoEvent(eventId);
 				}
 				break;
 			case 7:
-				var v1 = jo["param2"].AsInt();
-				switch (v1)
+				var subtype = jo["param2"].AsInt();
+				switch (subtype)
 				{
 					case 0:
 						player.Fight(jo["param3"].AsString());
@@ -765,13 +765,13 @@ public class GameEventSystem : GameSystem
 						// NOTE：这个type用于支持可变的效果,比如卡牌效果
 						for (int i = 3; i <= 5; i++)
 						{
-							var params3 = jo["param" + i].AsString();
-							if (params3 != "0")
+							var param = jo["param" + i].AsString();
+							if (param != "0")
 							{
-								var params2 = params3.Split(';');
+								var parts = param.Split(';');
 								// Each entry is "name;value", and the value replaces the old one
 								// instead of adding to it.
-								SetVar(params2[0], params2[1].AsInt());								
+								SetVar(parts[0], parts[1].AsInt());								
 							}
 						}
 						if (p0 != 0)
@@ -810,7 +810,7 @@ public class GameEventSystem : GameSystem
 	{
 		if (n > 0)
 		{
-			var t = role.AddThing(tid, n);
+			role.AddThing(tid, n);
 		}
 		else
 		{
@@ -834,27 +834,26 @@ public class GameEventSystem : GameSystem
 	{
 		if (arr.Length > 2)
 		{
-			var arr1 = new string[arr.Length - 1];
-			var chance = new int[arr.Length - 1];
-			var need = false;
+			var ids = new string[arr.Length - 1];
+			var weights = new int[arr.Length - 1];
+			var weighted = false;
 			for (int i = 1; i < arr.Length; i++)
 			{
-				var s = arr[i];
-				var ss = s.Split('-');
-				arr1[i - 1] = ss[0];
-				if (!need)
-					need = ss.Length > 1;
-				chance[i - 1] = ss.Length <= 1 ? 1 : ss[1].AsInt();
+				var ss = arr[i].Split('-');
+				ids[i - 1] = ss[0];
+				if (!weighted)
+					weighted = ss.Length > 1;
+				weights[i - 1] = ss.Length <= 1 ? 1 : ss[1].AsInt();
 			}
 
-			if (need)
+			if (weighted)
 			{
-				var ss1 = Common.RandomIndex(chance.Length, 1, chance);
-				return new string[]{ arr1[ss1[0]] };
+				var picked = Common.RandomIndex(weights.Length, 1, weights);
+				return new string[]{ ids[picked[0]] };
 			}
 			else
 			{
-				return arr1;
+				return ids;
 			}
 		}
 		return new string[] { arr[1] };
@@ -904,8 +903,7 @@ public class GameEventSystem : GameSystem
 		}
 		else if (id.AsInt() < 100)
 		{
-			var roles1 = RoleSystem.GetPlaceRoles(id);
-			roles = roles1.Select((o) => {
+			roles = RoleSystem.GetPlaceRoles(id).Select((o) => {
 				return o["id"].AsString();
 			}).ToList();
 		}

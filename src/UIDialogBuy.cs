@@ -20,7 +20,7 @@ public class UIDialogBuy : UIDialog
     private int num = 0;
     private string buyThingId;
 
-    public int Price { get { return (int)(data["price"].AsInt() * 2.0f); } }
+    public int Price { get { return (int)(data["price"].AsInt() * Thing.moneyRatio); } }
     /// <summary>
     /// If the player has less money than one unit costs, the amount can only be zero.
     /// </summary>
@@ -67,8 +67,8 @@ public class UIDialogBuy : UIDialog
         var game = (GameBase.active as GameSmall);
         player = game.player;
         data = App.Config.GetJson("thing", buyThingId);
-        var icon = data["icon"].AsString();
-        this.icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + icon);
+        var iconName = data["icon"].AsString();
+        this.icon.sprite = Resources.Load<Sprite>("Texture/Icon/" + iconName);
         textName.SetTextRaw(data.Name());
         textDesc.SetTextRaw(data.Desc());
         textMoney.SetTextFormat(player.Money);

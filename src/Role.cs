@@ -8,11 +8,11 @@ using Framework;
 /// </summary>
 public class Role: BaseObject
 {
+	public enum SexType {Male=0, Female=1};
 	/// <summary>
 	/// Power accumulates from PowerInit, item bonuses and powerChange. Use Power or UpdatePower to
 	/// read it, because this field holds only the cached result.
 	/// </summary>
-	public enum SexType {Male=0, Female=1};
 	public int power; // 权利
 	public int age; // 年龄
 	public int life; // 命
@@ -40,11 +40,11 @@ public class Role: BaseObject
 	/// </summary>
 	override public string Serialize(JsonObject d = null)
 	{
-		bool tag = false;
+		bool returnString = false;
 		if (d == null)
 		{
 			d = new JsonObject();
-			tag = true;
+			returnString = true;
 		}
 		base.Serialize(d);
 
@@ -77,7 +77,7 @@ public class Role: BaseObject
 		d["roundAppointValue"] = roundAppointValue;
 		d["appiontValue"] = appiontValue;
 
-		if (tag)
+		if (returnString)
 		{
 			return d.ToString();
 		}
@@ -421,7 +421,6 @@ public class Role: BaseObject
 	
 	public void SetupRandom()
 	{
-		var jRole = Data;
 		Setup();
 	}
 
@@ -451,8 +450,8 @@ public class Role: BaseObject
 		Debug.Log("--id tid num");
 		foreach (var t in things)
 		{
-			var tg = t.Value;
-			Debug.Log("--"+t.Key+" "+tg.tid+" x "+tg.count);
+			var thing = t.Value;
+			Debug.Log("--"+t.Key+" "+thing.tid+" x "+thing.count);
 		}
 		Debug.Log("-appoint------------");
 		Debug.Log("--value:" + AppointValue);
@@ -471,12 +470,12 @@ public class Role: BaseObject
 	{
 		get
 		{
-			return GetThingCount("5001");
+			return GetThingCount(Thing.moneyId);
 		}
 		set
 		{
 			// Creates the entry or adds one to it, then overwrites the count with the exact value.
-			var ret = AddThing("5001");
+			var ret = AddThing(Thing.moneyId);
 			ret.count = value;
 			Common.EmitEvent("role_set_thing", this, ret);
 		}
@@ -859,8 +858,8 @@ public class Role: BaseObject
 	
 	public void Disappoint(string tid, int round = int.MaxValue)
 	{
-		int v = appoints.RemoveAll((x)=>{return x.tid==tid && x.round==round;});
-		if (v > 0)
+		int removed = appoints.RemoveAll((x)=>{return x.tid==tid && x.round==round;});
+		if (removed > 0)
 		{
 			EmitAppointChange(null);
 		}
@@ -978,12 +977,12 @@ public class Role: BaseObject
         
         // 失败，自己财产洗牌
 		
-		int v = role.Power * Random.Range(1, 10) / 100;
+		int loss = role.Power * Random.Range(1, 10) / 100;
 		
-		AddPower(-v);
+		AddPower(-loss);
 		
 		int hurt = CheckHurt(role, false);
-		string msg = G.F(2008, role.Name, v, hurt<0?hurt.ToString():"+"+hurt);
+		string msg = G.F(2008, role.Name, loss, hurt<0?hurt.ToString():"+"+hurt);
 		EventLog.Bad(msg, G.S(2007));
 		Common.EmitEvent("role_fight", this, role, 1);// 1lose
 		EventLog.End();
